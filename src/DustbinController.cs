@@ -1,0 +1,5 @@
+using UnityEngine;
+
+[RequireComponent(typeof(CanvasGroup))]
+public class DustbinController : MonoBehaviour {
+}

@@ -1,0 +1,9 @@
+/*
+ * Declares an empty component that derives from SingletonMonoBehaviour of itself.
+ */
+using UnityEngine;
+
+namespace ELDETEC {
+	public class EmitterRoot : SingletonMonoBehaviour<EmitterRoot> {
+	}
+}

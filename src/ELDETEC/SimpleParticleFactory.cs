@@ -1,0 +1,10 @@
+/*
+ * Declares an empty component that derives from SingletonMonoBehaviour of itself.
+ */
+using UnityEngine;
+
+namespace ELDETEC {
+	public class SimpleParticleFactory : SingletonMonoBehaviour<SimpleParticleFactory> {
+
+	}
+}
