@@ -2,6 +2,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using System;
 using ELDETEC;
+using Mathf = UnityEngine.Mathf;
 using ELDETEC.Tween;
 
 public class CityResGenIconEffect : MonoBehaviour {

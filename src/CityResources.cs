@@ -1,6 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
 using ELDETEC;
+using Mathf = UnityEngine.Mathf;
 using ELDETEC.Tween;
 
 public class CityResources : SingletonMonoBehaviour<CityResources>
@@ -80,11 +81,11 @@ public class CityResources : SingletonMonoBehaviour<CityResources>
     {
         get
         {
-            return amounts[(int)ECityRes.metal];
+            return amounts[(int)ECityRes.screw];
         }
         set
         {
-            amounts[(int)ECityRes.metal] = value;
+            amounts[(int)ECityRes.screw] = value;
         }
     }
 

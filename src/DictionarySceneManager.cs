@@ -1,6 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
 using ELDETEC;
+using Mathf = UnityEngine.Mathf;
 
 public class DictionarySceneManager : SingletonMonoBehaviour<DictionarySceneManager>
 {

@@ -1,6 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
 using ELDETEC;
+using Mathf = UnityEngine.Mathf;
 
 public class GameSceneManager : SingletonMonoBehaviour<GameSceneManager>
 {
@@ -115,7 +116,7 @@ public class GameSceneManager : SingletonMonoBehaviour<GameSceneManager>
 		SaveCurrentState();
 		int num = GameVariables.Instance.IncrementPlayCount();
 		PlayRecordManager.Instance.SetPlayCount(num);
-		undoCtrl.SetEnable(isEnabled: false);
+		undoCtrl.SetEnable(enable: false);
 	}
 
 	private void Update()
@@ -185,7 +186,7 @@ public class GameSceneManager : SingletonMonoBehaviour<GameSceneManager>
 		if (stateCounter == 0)
 		{
 			gameField.SetBlocksRaycasts(blocksRaycasts: true);
-			stockField.SetBlocksRaycasts(blocksRaycasts: true);
+			stockField.SetBlocksRaycasts(b: true);
 			gameField.SetNormalMode();
 			turnText.text = Singleton<TranslateManager>.Instance.GetText("3000");
 		}
@@ -362,7 +363,7 @@ public class GameSceneManager : SingletonMonoBehaviour<GameSceneManager>
 		{
 			gameField.SetBlocksRaycasts(blocksRaycasts: true);
 			gameField.SetCraneMode();
-			stockField.SetBlocksRaycasts(blocksRaycasts: false);
+			stockField.SetBlocksRaycasts(b: false);
 			craneCtrl.Appear();
 		}
 	}
@@ -372,7 +373,7 @@ public class GameSceneManager : SingletonMonoBehaviour<GameSceneManager>
 		if (stateCounter == 0)
 		{
 			gameField.SetBlocksRaycasts(blocksRaycasts: false);
-			stockField.SetBlocksRaycasts(blocksRaycasts: false);
+			stockField.SetBlocksRaycasts(b: false);
 		}
 	}
 
@@ -411,7 +412,7 @@ public class GameSceneManager : SingletonMonoBehaviour<GameSceneManager>
 		{
 			gameField.SetBlocksRaycasts(blocksRaycasts: true);
 			gameField.SetDozerMode();
-			stockField.SetBlocksRaycasts(blocksRaycasts: false);
+			stockField.SetBlocksRaycasts(b: false);
 			pickelCtrl.Appear();
 		}
 	}
@@ -466,7 +467,7 @@ public class GameSceneManager : SingletonMonoBehaviour<GameSceneManager>
 	{
 		if (stateCounter == 0)
 		{
-			ContinueSceneManager.EMode mode = ((finishReason != EFinishReason.overTurn) ? ContinueSceneManager.EMode.pass : ContinueSceneManager.EMode.overTurn);
+			ContinueSceneManager.EMode mode = ((finishReason != EFinishReason.overTurn) ? ContinueSceneManager.EMode.goalPopulation : ContinueSceneManager.EMode.overTurn);
 			ContinueSceneManager.Instance.EnterScene(mode);
 		}
 	}
@@ -631,7 +632,7 @@ public class GameSceneManager : SingletonMonoBehaviour<GameSceneManager>
 	{
 		purchasedBlock = block;
 		gameField.SetBlocksRaycasts(blocksRaycasts: false);
-		stockField.SetBlocksRaycasts(blocksRaycasts: false);
+		stockField.SetBlocksRaycasts(b: false);
 		proceedCtrl.ResetCount();
 		GameVariables.Instance.IncrementTurn();
 		changeState(EState.expense);
@@ -679,7 +680,7 @@ public class GameSceneManager : SingletonMonoBehaviour<GameSceneManager>
 
 	public void GoToFinished()
 	{
-		ContinueSceneManager.Instance.ExitScene();
+		ContinueSceneManager.Instance.ExitScene(null);
 		changeState(EState.finished);
 	}
 

@@ -2,6 +2,7 @@ using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
 using ELDETEC;
+using Mathf = UnityEngine.Mathf;
 
 /// <summary>
 /// レベルアップ報酬受け取りシーン

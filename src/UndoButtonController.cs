@@ -7,6 +7,7 @@
 using UnityEngine;
 using UnityEngine.UI;
 using ELDETEC;
+using Mathf = UnityEngine.Mathf;
 
 public class UndoButtonController : MonoBehaviour {
 
