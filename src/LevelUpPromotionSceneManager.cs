@@ -38,7 +38,6 @@ public class LevelUpPromotionSceneManager : SingletonMonoBehaviour<LevelUpPromot
 	void Start() {
 		this.sceneObj.gameObject.SetActive(true);
 		this.sceneObj.Init(false, false, false);
-		this.sceneObj.gameObject.SetActive(false);
 
 		// buildingLinesには、一行分(１レベル分)のビルレットが親のオブジェクトとして設定されている
 		this.buildingImages = new Image[cMaxLines][];
@@ -48,6 +47,7 @@ public class LevelUpPromotionSceneManager : SingletonMonoBehaviour<LevelUpPromot
 			Debug.Log("buildingImages[i] : " + this.buildingImages[i].Length);
 		}
 		this.clearBuildingImage();
+		this.sceneObj.gameObject.SetActive(false);
 	}
 
 	/// <summary>

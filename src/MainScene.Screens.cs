@@ -55,14 +55,6 @@ public static partial class MainScene
 		return image(name, parent, 0f, 0f, cWidth, cHeight).gameObject.AddComponent<SlideInSceneObjController>();
 	}
 
-	// A text that only shows (taps go through it to what it is on).
-	private static Text label(string name, Transform parent, float x, float y, float w, float h, string content = "")
-	{
-		var txt = text(name, parent, x, y, w, h, content);
-		txt.raycastTarget = false;
-		return txt;
-	}
-
 	// A secretary portrait, animated from GameVariables' sprites.
 	private static SecretaryController secretary(string name, Transform parent, float x, float y, float w, float h)
 	{
@@ -74,7 +66,9 @@ public static partial class MainScene
 
 	private static BalloonController balloon(string name, Transform parent, float x, float y, float w, float h)
 	{
-		return image(name, parent, x, y, w, h, "balloon").gameObject.AddComponent<BalloonController>();
+		var img = image(name, parent, x, y, w, h, "balloon");
+		img.raycastTarget = false;
+		return img.gameObject.AddComponent<BalloonController>();
 	}
 
 	// A rect that grows downward from its top edge (scroll contents, layout roots).
@@ -95,7 +89,7 @@ public static partial class MainScene
 	//------------------------------------------------------------
 	private static void buildAdShip()
 	{
-		var ship = image("AdShip", canvas, 0f, 620f, 240f, 160f).gameObject.AddComponent<AdShipController>();
+		var ship = image("AdShip", canvas, 0f, 690f, 200f, 100f).gameObject.AddComponent<AdShipController>();
 		set(ship, "duration", cAdShipWait);
 		set(ship, "speed", cAdShipSpeed);
 	}

@@ -205,7 +205,7 @@ namespace UnityEngine
 					sb.AppendLine();
 				}
 			});
-			foreach (var label in GUI.Labels) sb.Append("GUI \"").Append(label.Replace("\n", "\\n")).AppendLine("\"");
+			foreach (var label in GUI.Labels.Where(l => l.Length > 0)) sb.Append("GUI \"").Append(label.Replace("\n", "\\n")).AppendLine("\"");
 			return sb.ToString();
 		}
 
