@@ -15,10 +15,11 @@ namespace UnityEngine.Events
 
 		public void RemoveAllListeners() { listeners.Clear(); }
 
-		internal UnityEventBase copy()
+		/// <summary>Listeners on objects of the cloned hierarchy are pointed at their clones, as Unity does.</summary>
+		internal UnityEventBase copy(IDictionary<Object, Object> map)
 		{
 			var e = (UnityEventBase)MemberwiseClone();
-			e.listeners = new List<Delegate>(listeners);
+			e.listeners = listeners.ConvertAll(d => d.Target is Object o && map.TryGetValue(o, out var m) ? Delegate.CreateDelegate(d.GetType(), m, d.Method) : d);
 			return e;
 		}
 	}

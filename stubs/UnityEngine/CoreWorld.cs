@@ -513,7 +513,7 @@ namespace UnityEngine
 			case Object obj:
 				return map.TryGetValue(obj, out var mapped) ? mapped : obj;
 			case UnityEventBase e:
-				return e.copy();
+				return e.copy(map);
 			case string _:
 				return value;
 			case Array array:
