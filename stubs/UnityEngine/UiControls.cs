@@ -20,6 +20,8 @@ namespace UnityEngine
 	{
 		public static bool RectangleContainsScreenPoint(RectTransform rect, Vector2 screenPoint)
 		{
+			var scale = rect.lossyScale;
+			if (scale.x == 0f || scale.y == 0f) return false;	// a rect flattened to nothing (scale 0) is hit nowhere
 			var local = rect.InverseTransformPoint(new Vector3(screenPoint.x, screenPoint.y, rect.position.z));
 			var r = rect.rect;
 			return r.xMin <= local.x && local.x <= r.xMax && r.yMin <= local.y && local.y <= r.yMax;
