@@ -2,8 +2,9 @@
  * The screens of the main scene, above the game board in draw order: the ad ship and exhibition
  * area, the item explanation, city level-up promotion and reward, continue, result with its tips,
  * menu, store, dictionary, tutorial, licence, history, introduction and, topmost, the common
- * dialog. Each manager sits on its own object and holds its panel; a screen's panel is hidden by
- * its manager's Start and shown by its EnterScene. Labels hold text keys, applied at start.
+ * dialog. Each manager sits on its own object and holds its panel; its Start hides the panel (or,
+ * for the tutorial, tips and item panels, slides it off the screen) and its EnterScene shows it.
+ * Labels hold text keys, applied at start.
  */
 using UnityEngine;
 using UnityEngine.UI;
@@ -26,6 +27,8 @@ public static partial class MainScene
 		buildItemScene();
 		buildLevelUpPromotion();
 		buildLevelUpReward();
+		// 報酬の資源アイコンは報酬画面の手前に出る
+		sceneComponent<CityResGenEffectManager>().transform.SetSiblingIndex(canvas.childCount - 1);
 		buildContinue();
 		buildResult();
 		var rating = buildMenu();
