@@ -92,9 +92,11 @@ public class UndoButtonController : MonoBehaviour {
     }
 
     public void ExecUndo () {
-        GameSceneManager.Instance.ReadPrevGameState ();
+        // The restored day brings back its own undo count: charge and count on from the current one.
+        int count = useCount;
         GameVariables.Instance.AddNumDiamond (-price);
-        useCount++;
+        GameSceneManager.Instance.ReadPrevGameState ();
+        useCount = count + 1;
         updatePrice ();
 
         ItemSceneManager.Instance.ExitScene ();

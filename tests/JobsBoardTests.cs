@@ -8,20 +8,11 @@ using Xunit;
 
 public class JobsBoardTests : GameTest
 {
-	static CityResources city { get { return CityResources.Instance; } }
-	static GameFieldController board { get { return find<GameFieldController>(); } }
-	static StockFieldController stock { get { return find<StockFieldController>(); } }
-
-	// The game lifts a dragged block about 103 px above the finger: release that far below the slot.
-	static Vector2 under(string slot) { return Player.Find(slot) - new Vector2(0f, 103f); }
-
 	static void place(string stock_slot, string slot) { Player.Drag(Player.Find(stock_slot), under(slot)); }
 
 	static int[] resources() { return new[] { city.Population, city.Coin, city.Wood, city.Screw }; }
 
 	static string units(BlockController block) { return string.Join(",", block.Units.Select(u => u.BlockType + "" + u.Level)); }
-
-	static bool shown(string name) { return screenLine(name) != null; }
 
 	// Places the front stock block on Slot_2_2 and lets the day settle.
 	static BlockUnitController build()

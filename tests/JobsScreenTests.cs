@@ -12,12 +12,6 @@ using Xunit;
 
 public class JobsScreenTests : GameTest
 {
-	static GameFieldController board { get { return find<GameFieldController>(); } }
-
-	static bool shown(string name) { return screenLine(name) != null; }
-
-	static string shownText(string name) { return screenLine(name).Split(" \"")[1].TrimEnd('"'); }
-
 	static string text(string key) { return TranslateManager.Instance.GetText(key).Replace("\n", "\\n"); }
 
 	static EScene scene { get { return SystemManager.Instance.CurrScene; } }
