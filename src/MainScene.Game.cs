@@ -124,7 +124,7 @@ public static partial class MainScene
 		var reason = label("FinishReasonTextEffect", canvas, 0f, 60f, 1000f, 140f);
 		reason.gameObject.SetActive(false);
 
-		buildCityResGenEffectManager(res_icons, new Transform[] { crane_button.transform, dozer_button.transform }, diamond_icon);
+		buildCityResGenEffectManager(res_icons, diamond_icon);
 
 		var game = node("GameSceneManager", canvas, 0f, 0f, 0f, 0f).AddComponent<GameSceneManager>();
 		set(game, "gameField", field);
@@ -357,7 +357,7 @@ public static partial class MainScene
 	//------------------------------------------------------------
 	//! 生産の演出: 建物から資源の表示へ飛ぶアイコンと文字
 	//------------------------------------------------------------
-	private static void buildCityResGenEffectManager(Transform[] res_icons, Transform[] item_buttons, Transform diamond_icon)
+	private static void buildCityResGenEffectManager(Transform[] res_icons, Transform diamond_icon)
 	{
 		var text_effect = prefab("ResTextEffect", 300f, 80f);
 		text_effect.AddComponent<Text>().raycastTarget = false;
@@ -381,7 +381,6 @@ public static partial class MainScene
 		set(mgr, "textEffectPrehab", text_effect);
 		set(mgr, "iconEffectPrehab", icon_effect);
 		set(mgr, "iconTargets", res_icons);
-		set(mgr, "itemIconTargets", item_buttons);
 		set(mgr, "diamondTarget", diamond_icon);
 		set(mgr, "diamondIconSprite", sprite("diamond"));
 	}
@@ -404,8 +403,8 @@ public static partial class MainScene
 		var system = obj.AddComponent<SystemManager>();
 		set(system, "purchaser", purchaser);
 		set(system, "touchBlocker", blocker.gameObject);
-		set(system, "gameBgm", Resources.Load<IntroloopAudio>("Sounds/Bgm/game"));
-		set(system, "resultBgm", Resources.Load<IntroloopAudio>("Sounds/Bgm/result"));
+		set(system, "gameBgm", new IntroloopAudio());
+		set(system, "resultBgm", new IntroloopAudio());
 	}
 
 	//------------------------------------------------------------

@@ -117,8 +117,7 @@ public static partial class MainScene
 		set(mgr, "craneCtrl", sceneComponent<CraneController>());
 		set(mgr, "pickelCtrl", sceneComponent<PickelController>());
 		button("ItemCancelButton", panel.transform, 330f, -120f, 300f, 120f, mgr.Cancel, "7008");
-		var undoCtrl = sceneComponent<UndoButtonController>();
-		set(mgr, "undoExecButton", button("UndoExecButton", panel.transform, -30f, -120f, 300f, 120f, undoCtrl.ExecUndo, "7009").gameObject);
+		set(mgr, "undoExecButton", button("UndoExecButton", panel.transform, -30f, -120f, 300f, 120f, sceneComponent<UndoButtonController>().ExecUndo, "7009").gameObject);
 	}
 
 	//------------------------------------------------------------
@@ -266,7 +265,6 @@ public static partial class MainScene
 		var link_button = button("MenuAppStoreLinkButton", p, 200f, -100f, 360f, 140f, null);
 		var link = link_button.gameObject.AddComponent<AppStoreLinkController>();
 		set(link, "androidAppId", "YOUR_ANDROID_APP_ID");
-		set(link, "iOSAppId", "YOUR_IOS_APP_ID");
 		link_button.onClick.AddListener(link.OnClick);
 
 		button("MenuCreditButton", p, -360f, -500f, 330f, 120f, () => LicenseSceneManager.Instance.EnterScene(), "6000");

@@ -8,19 +8,9 @@ using Xunit;
 
 public class JobsBoardTests : GameTest
 {
-	static void place(string stock_slot, string slot) { Player.Drag(Player.Find(stock_slot), under(slot)); }
-
 	static int[] resources() { return new[] { city.Population, city.Coin, city.Wood, city.Screw }; }
 
 	static string units(BlockController block) { return string.Join(",", block.Units.Select(u => u.BlockType + "" + u.Level)); }
-
-	// Places the front stock block on Slot_2_2 and lets the day settle.
-	static BlockUnitController build()
-	{
-		place("StockSlot0", "Slot_2_2");
-		Player.Wait(5f);
-		return board.GetFieldState(2, 2);
-	}
 
 	[Fact]
 	public void FirstLaunchShowsTheIntroductionOnceAndTapsPageThroughIt()
@@ -85,9 +75,8 @@ public class JobsBoardTests : GameTest
 			Assert.Equal(before, resources());
 			Assert.Equal(2, GameVariables.Instance.Turn);
 		}
-		for (int i = 0; i < 3; i++) city.SetResAmount((ECityRes)i, 0);
-		Player.Frame(2);
-		Player.Drag(Player.Find("StockSlot0"), under("Slot_3_2"));
+		setResources(0, 0, 0);
+		place("StockSlot0", "Slot_3_2");
 		Player.Wait(1f);
 		Assert.Null(board.GetFieldState(3, 2));
 		Assert.Same(block, stock.CurrStockArray[0]);
@@ -259,13 +248,11 @@ public class JobsBoardTests : GameTest
 			city.Population = CityResources.cGoalPopulation;
 			break;
 		case EFinishReason.cantBuy:
-			for (int i = 0; i < 3; i++) city.SetResAmount((ECityRes)i, 0);
+			setResources(0, 0, 0);
 			break;
 		case EFinishReason.cantDrop:
-			for (int i = 0; i < 3; i++) city.SetResAmount((ECityRes)i, 3);
-			for (int x = 0; x < 6; x++)
-				for (int y = 0; y < 6; y++)
-					if (board.Slots[x, y].gameObject.activeSelf) board.PutBlockOn(x, y, (EBlockType)((x + y) % 2), 0, 1);
+			setResources(3, 3, 3);
+			fillBoard();
 			break;
 		case EFinishReason.overTurn:
 			GameVariables.Instance.SetTurn(16);

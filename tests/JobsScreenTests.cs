@@ -16,13 +16,6 @@ public class JobsScreenTests : GameTest
 
 	static EScene scene { get { return SystemManager.Instance.CurrScene; } }
 
-	// Taps the centre of one of several objects of the same name (store products, tutorial titles).
-	static void tap(Component target)
-	{
-		Player.Tap((Vector2)target.transform.position);
-		Player.Wait(1f);
-	}
-
 	static void tap(string name)
 	{
 		Player.Tap(name);

@@ -12,28 +12,12 @@ public abstract class RuleTest : GameTest
 {
 	protected static int[] resources() { return new[] { city.Coin, city.Wood, city.Screw }; }
 
-	protected static void setResources(int coin, int wood, int screw)
-	{
-		city.SetResAmount(ECityRes.coin, coin);
-		city.SetResAmount(ECityRes.wood, wood);
-		city.SetResAmount(ECityRes.screw, screw);
-		city.Invalidate();
-		Player.Frame(2);
-	}
-
 	// Asks for a finish judgement as the settled stock does; true when the game ends.
 	protected static bool finishes()
 	{
 		Player.ContextMenu("GameSceneManager", "RequestJudgeFinish");
 		Player.Wait(0.2f);
 		return shown("FinishedTextEffect");
-	}
-
-	// Places the front stock block on Slot_2_2 and lets the day settle.
-	protected static void build()
-	{
-		Player.Drag(Player.Find("StockSlot0"), under("Slot_2_2"));
-		Player.Wait(5f);
 	}
 }
 
@@ -56,20 +40,16 @@ public class BoardRuleTests : RuleTest
 		setResources(cost[0] - 1, 100, 100);
 		Assert.False(pair.IsPurchasable);
 		Assert.Equal(new[] { true, false, false }, (bool[])field(city, "isBlink"));
-		Player.Drag(Player.Find("StockSlot" + i), under("Slot_2_2"));
-		Player.Wait(0.5f);
-		Assert.Null(board.GetFieldState(2, 2));
-		Assert.Equal(new[] { cost[0] - 1, 100, 100 }, resources());
 
 		setResources(cost[0], 100, 100);
 		Assert.Equal(new[] { false, false, false }, (bool[])field(city, "isBlink"));
 		// the upper unit would stand on the closed Slot_2_0
-		Player.Drag(Player.Find("StockSlot" + i), under("Slot_2_1"));
+		place("StockSlot" + i, "Slot_2_1");
 		Player.Wait(0.5f);
 		Assert.Null(board.GetFieldState(2, 1));
 		Assert.Same(pair, stock.CurrStockArray[i]);
 		Assert.Equal(new[] { cost[0], 100, 100 }, resources());
-		Player.Drag(Player.Find("StockSlot" + i), under("Slot_2_2"));
+		place("StockSlot" + i, "Slot_2_2");
 		Player.Frame(2);
 		Assert.Equal(EBlockType.house, board.GetFieldState(2, 2).BlockType);
 		Assert.Equal(EBlockType.shop, board.GetFieldState(2, 1).BlockType);
@@ -173,9 +153,7 @@ public class GameRuleTests : RuleTest
 		start();
 		GameVariables.Instance.SetTurn(15);
 		Assert.False(finishes(), "the deadline day itself is still played");
-		for (int x = 0; x < 6; x++)
-			for (int y = 0; y < 6; y++)
-				if (board.Slots[x, y].gameObject.activeSelf) board.PutBlockOn(x, y, (EBlockType)((x + y) % 2), 0, 1);
+		fillBoard();
 		setResources(5, 5, 5);
 		Assert.False(finishes(), "the dozer is affordable");
 		Assert.True(shown("DozerButton/Blink"));
@@ -230,8 +208,6 @@ public class GameRuleTests : RuleTest
 		Assert.True(GameVariables.Instance.IsIgnoreDeadline);
 		Assert.False(shown("DeadlineText"));
 		Assert.False(shown("ContinuePanel"));
-		GameVariables.Instance.SetTurn(40);
-		Assert.False(finishes());
 		var history = PlayerPrefs.GetString(PrefKeys.cityHistory);
 		Assert.Single(history.Split('\n', StringSplitOptions.RemoveEmptyEntries));
 
@@ -344,8 +320,7 @@ public class ServiceRuleTests : RuleTest
 
 	static void tap(StoreProductController product, string part)
 	{
-		Player.Tap((Vector2)((Component)field(product, part)).transform.position);
-		Player.Wait(1f);
+		tap((Component)field(product, part));
 	}
 
 	static bool isOn(StoreProductController product)

@@ -65,8 +65,6 @@ namespace UnityEngine
 			colors = new Dictionary<string, Color>(source.colors);
 		}
 
-		public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
-		public Color GetColor(string name) { return colors.TryGetValue(name, out var c) ? c : Color.white; }
 		public void SetColor(string name, Color value) { colors[name] = value; }
 
 		internal override Object CloneAsset() { return new Material(this); }

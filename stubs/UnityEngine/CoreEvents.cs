@@ -5,44 +5,26 @@ using System.Collections.Generic;
 namespace UnityEngine.Events
 {
 	public delegate void UnityAction();
-	public delegate void UnityAction<T0>(T0 arg0);
 
 	/// <summary>A list of listeners; Instantiate gives each copy its own list.</summary>
 	[Serializable]
-	public abstract class UnityEventBase
+	public class UnityEvent
 	{
-		internal List<Delegate> listeners = new List<Delegate>();
+		internal List<UnityAction> listeners = new List<UnityAction>();
 
-		public void RemoveAllListeners() { listeners.Clear(); }
-
-		/// <summary>Listeners on objects of the cloned hierarchy are pointed at their clones, as Unity does.</summary>
-		internal UnityEventBase copy(IDictionary<Object, Object> map)
-		{
-			var e = (UnityEventBase)MemberwiseClone();
-			e.listeners = listeners.ConvertAll(d => d.Target is Object o && map.TryGetValue(o, out var m) ? Delegate.CreateDelegate(d.GetType(), m, d.Method) : d);
-			return e;
-		}
-	}
-
-	[Serializable]
-	public class UnityEvent : UnityEventBase
-	{
 		public void AddListener(UnityAction call) { listeners.Add(call); }
-		public void RemoveListener(UnityAction call) { listeners.Remove(call); }
+		public void RemoveAllListeners() { listeners.Clear(); }
 		public void Invoke()
 		{
-			foreach (UnityAction call in listeners.ToArray()) call();
+			foreach (var call in listeners.ToArray()) call();
 		}
-	}
 
-	[Serializable]
-	public class UnityEvent<T0> : UnityEventBase
-	{
-		public void AddListener(UnityAction<T0> call) { listeners.Add(call); }
-		public void RemoveListener(UnityAction<T0> call) { listeners.Remove(call); }
-		public void Invoke(T0 arg0)
+		/// <summary>Listeners on objects of the cloned hierarchy are pointed at their clones, as Unity does.</summary>
+		internal UnityEvent copy(IDictionary<Object, Object> map)
 		{
-			foreach (UnityAction<T0> call in listeners.ToArray()) call(arg0);
+			var e = (UnityEvent)MemberwiseClone();
+			e.listeners = listeners.ConvertAll(d => d.Target is Object o && map.TryGetValue(o, out var m) ? (UnityAction)Delegate.CreateDelegate(typeof(UnityAction), m, d.Method) : d);
+			return e;
 		}
 	}
 }
@@ -56,17 +38,14 @@ namespace UnityEngine
 	[AttributeUsage(AttributeTargets.Method, AllowMultiple = true)]
 	public sealed class ContextMenu : Attribute
 	{
-		public readonly string menuItem;
-		public ContextMenu(string itemName) { menuItem = itemName; }
+		public ContextMenu(string itemName) {}
 	}
 
 	[AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
 	public sealed class RequireComponent : Attribute
 	{
 		public Type m_Type0;
-		public Type m_Type1;
 		public RequireComponent(Type requiredComponent) { m_Type0 = requiredComponent; }
-		public RequireComponent(Type requiredComponent, Type requiredComponent2) { m_Type0 = requiredComponent; m_Type1 = requiredComponent2; }
 	}
 
 	[AttributeUsage(AttributeTargets.Field, Inherited = true, AllowMultiple = false)]

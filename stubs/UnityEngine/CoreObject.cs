@@ -30,8 +30,8 @@ namespace UnityEngine
 		/// <summary>Copies a plain asset (not a GameObject or Component); Material overrides it.</summary>
 		internal virtual Object CloneAsset() { return (Object)MemberwiseClone(); }
 
-		public static T Instantiate<T>(T original) where T : Object { return (T)World.instantiate(original, null, false); }
-		public static T Instantiate<T>(T original, Transform parent) where T : Object { return (T)World.instantiate(original, parent, false); }
+		public static T Instantiate<T>(T original) where T : Object { return (T)World.instantiate(original, null); }
+		public static T Instantiate<T>(T original, Transform parent) where T : Object { return (T)World.instantiate(original, parent); }
 
 		/// <summary>Takes effect at the end of the frame.</summary>
 		public static void Destroy(Object obj) { World.destroy(obj); }
@@ -47,8 +47,7 @@ namespace UnityEngine
 		private bool active = true;
 		private Transform ownTransform;
 
-		public GameObject() : this("New Game Object") {}
-		public GameObject(string name) : this(name, true) {}
+		public GameObject() : this("New Game Object", true) {}
 		public GameObject(string name, params Type[] components) : this(name, true)
 		{
 			foreach (var type in components)
@@ -93,12 +92,9 @@ namespace UnityEngine
 			if (typeof(Transform).IsAssignableFrom(type)) return transform;
 			foreach (RequireComponent require in type.GetCustomAttributes(typeof(RequireComponent), true))
 			{
-				foreach (var required in new[] { require.m_Type0, require.m_Type1 })
+				if (GetComponent(require.m_Type0) == null)
 				{
-					if (required != null && GetComponent(required) == null)
-					{
-						AddComponent(required);
-					}
+					AddComponent(require.m_Type0);
 				}
 			}
 			var component = World.createComponent(this, type);

@@ -156,7 +156,7 @@ namespace UnityEngine
 	{
 		internal static readonly List<string> Labels = new List<string>();
 
-		public static void Box(Rect position, string text) { if (!string.IsNullOrEmpty(text)) Labels.Add(text); }
+		public static void Box(Rect position, string text) { Label(position, text); }
 		public static void Label(Rect position, string text) { Labels.Add(text); }
 	}
 }

@@ -59,7 +59,7 @@ namespace UnityEngine
 				position = world_position;
 				rotation = world_rotation;
 				var parent_scale = p == null ? Vector3.one : p.lossyScale;
-				scale_ = new Vector3(divide(world_scale.x, parent_scale.x), divide(world_scale.y, parent_scale.y), divide(world_scale.z, parent_scale.z));
+				scale_ = divide(world_scale, parent_scale);
 			}
 			World.refresh(gameObject);
 		}
@@ -90,7 +90,7 @@ namespace UnityEngine
 		public Vector3 InverseTransformPoint(Vector3 p)
 		{
 			var v = parentTransform == null ? p : parentTransform.InverseTransformPoint(p);
-			return unscale(Quaternion.Inverse(rotation_) * (v - position_));
+			return divide(Quaternion.Inverse(rotation_) * (v - position_), scale_);
 		}
 		public Vector3 TransformVector(Vector3 v)
 		{
@@ -130,9 +130,10 @@ namespace UnityEngine
 			return list;
 		}
 
-		private Vector3 unscale(Vector3 v)
+		/// <summary>Each part of a divided by that of b; 0 where b's is 0.</summary>
+		private static Vector3 divide(Vector3 a, Vector3 b)
 		{
-			return new Vector3(divide(v.x, scale_.x), divide(v.y, scale_.y), divide(v.z, scale_.z));
+			return new Vector3(divide(a.x, b.x), divide(a.y, b.y), divide(a.z, b.z));
 		}
 
 		private static float divide(float a, float b) { return b == 0f ? 0f : a / b; }

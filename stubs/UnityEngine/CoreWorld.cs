@@ -238,7 +238,7 @@ namespace UnityEngine
 		}
 
 		/// <summary>Calls a message; an exception is logged and the frame goes on, as in Unity.</summary>
-		private static object call(object target, MethodInfo method)
+		internal static object call(object target, MethodInfo method)
 		{
 			if (method == null) return null;
 			try
@@ -375,17 +375,17 @@ namespace UnityEngine
 		// Instantiate
 		//------------------------------------------------------------
 
-		internal static Object instantiate(Object original, Transform parent, bool worldSpace)
+		internal static Object instantiate(Object original, Transform parent)
 		{
 			if (original is Component component)
 			{
 				var map = new Dictionary<Object, Object>(ReferenceEqualityComparer.Instance);
-				cloneGameObject(component.gameObject, parent, worldSpace, map);
+				cloneGameObject(component.gameObject, parent, map);
 				return map[component];
 			}
 			if (original is GameObject go)
 			{
-				return cloneGameObject(go, parent, worldSpace, new Dictionary<Object, Object>(ReferenceEqualityComparer.Instance));
+				return cloneGameObject(go, parent, new Dictionary<Object, Object>(ReferenceEqualityComparer.Instance));
 			}
 			var copy = original.CloneAsset();
 			copy.isDestroyed = false;
@@ -397,7 +397,7 @@ namespace UnityEngine
 		/// Copies a hierarchy as Unity does: new components (field initializers run), then every serialized field
 		/// copied, with references into the hierarchy pointing at the copies. The copy comes alive where it is placed.
 		/// </summary>
-		private static GameObject cloneGameObject(GameObject original, Transform parent, bool worldSpace, Dictionary<Object, Object> map)
+		private static GameObject cloneGameObject(GameObject original, Transform parent, Dictionary<Object, Object> map)
 		{
 			var copy = createCopies(original, map);
 			copy.isPrefabRoot = true;
@@ -412,19 +412,8 @@ namespace UnityEngine
 			{
 				t.localPosition = original.transform.position;
 				t.localRotation = original.transform.rotation;
-				roots.Add(copy);
 			}
-			else
-			{
-				t.parentTransform = parent;
-				parent.children.Add(t);
-				if (worldSpace)
-				{
-					t.position = original.transform.position;
-					t.rotation = original.transform.rotation;
-				}
-			}
-			refresh(copy);
+			t.SetParent(parent, false);
 			return copy;
 		}
 
@@ -494,7 +483,7 @@ namespace UnityEngine
 		private static bool isSerializable(Type type, bool allowCollection)
 		{
 			if (type.IsPrimitive || type.IsEnum || type == typeof(string)) return true;
-			if (typeof(Object).IsAssignableFrom(type) || typeof(UnityEventBase).IsAssignableFrom(type)) return true;
+			if (typeof(Object).IsAssignableFrom(type) || typeof(UnityEvent).IsAssignableFrom(type)) return true;
 			if (type.IsArray) return allowCollection && type.GetArrayRank() == 1 && isSerializable(type.GetElementType(), false);
 			if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>))
 			{
@@ -512,7 +501,7 @@ namespace UnityEngine
 				return null;
 			case Object obj:
 				return map.TryGetValue(obj, out var mapped) ? mapped : obj;
-			case UnityEventBase e:
+			case UnityEvent e:
 				return e.copy(map);
 			case string _:
 				return value;

@@ -1,8 +1,6 @@
 // Stand-in for what Unity's player loop, EventSystem and the touch screen do: runs frames and turns taps, drags and keys into UI events.
 using System;
-using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using System.Text;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
@@ -71,10 +69,9 @@ namespace UnityEngine
 		{
 			if (pointer != null) Release();
 			var data = new PointerEventData(eventSystem()) {
-				position = screenPoint, pressPosition = screenPoint, eligibleForClick = true, clickCount = 1,
+				position = screenPoint, pressPosition = screenPoint, eligibleForClick = true,
 			};
 			var hit = Raycast(screenPoint);
-			data.pointerCurrentRaycast = data.pointerPressRaycast = new RaycastResult { gameObject = hit, screenPosition = screenPoint };
 			pointer = data;
 			Input.mousePosition = screenPoint;
 			Input.touchCount = 1;
@@ -82,7 +79,6 @@ namespace UnityEngine
 				data.pointerPress = UiEvents.ExecuteHierarchy<IPointerDownHandler>(hit, data, (h, d) => h.OnPointerDown(d))
 					?? UiEvents.GetHandler<IPointerClickHandler>(hit);
 				data.pointerDrag = UiEvents.GetHandler<IDragHandler>(hit);
-				UiEvents.Execute<IInitializePotentialDragHandler>(data.pointerDrag, data, (h, d) => h.OnInitializePotentialDrag(d));
 			}
 			Frame();
 			return hit;
@@ -96,12 +92,11 @@ namespace UnityEngine
 			var data = held();
 			data.delta = screenPoint - data.position;
 			data.position = screenPoint;
-			data.pointerCurrentRaycast = new RaycastResult { gameObject = Raycast(screenPoint), screenPosition = screenPoint };
 			Input.mousePosition = screenPoint;
 			if (data.pointerDrag != null && data.IsPointerMoving()) {
 				if (!data.dragging) {
 					float threshold = eventSystem().pixelDragThreshold;
-					if (!data.useDragThreshold || (data.pressPosition - screenPoint).sqrMagnitude >= threshold * threshold) {
+					if ((data.pressPosition - screenPoint).sqrMagnitude >= threshold * threshold) {
 						UiEvents.Execute<IBeginDragHandler>(data.pointerDrag, data, (h, d) => h.OnBeginDrag(d));
 						data.dragging = true;
 						data.eligibleForClick = false;
@@ -121,7 +116,6 @@ namespace UnityEngine
 			var data = held();
 			pointer = null;
 			var hit = Raycast(data.position);
-			data.pointerCurrentRaycast = new RaycastResult { gameObject = hit, screenPosition = data.position };
 			Input.touchCount = 1;
 			UiEvents.Execute<IPointerUpHandler>(data.pointerPress, data, (h, d) => h.OnPointerUp(d));
 			if (data.eligibleForClick && data.pointerPress != null && data.pointerPress == UiEvents.GetHandler<IPointerClickHandler>(hit)) {
@@ -251,30 +245,14 @@ namespace UnityEngine
 		//--------------------------------------------------
 		public static void ContextMenu(string componentType, string methodName)
 		{
-			var target = World.Roots.ToArray().SelectMany(all).SelectMany(go => go.GetComponents<Component>())
-				.FirstOrDefault(c => c != null && c.GetType().Name == componentType);
+			var target = World.Roots.ToArray().SelectMany(root => root.GetComponentsInChildren<Component>(true))
+				.FirstOrDefault(c => c.GetType().Name == componentType);
 			if (target == null) throw new ArgumentException("no live component " + componentType);
-			for (var type = target.GetType(); type != null; type = type.BaseType) {
-				var method = type.GetMethod(methodName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly, null, Type.EmptyTypes, null);
-				if (method != null && method.GetCustomAttributes(true).Any(a => a.GetType().Name.StartsWith("ContextMenu", StringComparison.Ordinal))) {
-					try {
-						method.Invoke(target, null);
-					} catch (TargetInvocationException e) {
-						Debug.LogException(e.InnerException);
-						Console.Error.WriteLine(e.InnerException);
-					}
-					return;
-				}
+			var method = World.findMethod(target.GetType(), methodName);
+			if (method == null || !method.IsDefined(typeof(UnityEngine.ContextMenu), true)) {
+				throw new ArgumentException(componentType + " has no context menu item " + methodName);
 			}
-			throw new ArgumentException(componentType + " has no context menu item " + methodName);
-		}
-
-		static IEnumerable<GameObject> all(GameObject go)
-		{
-			yield return go;
-			for (int i = 0; i < go.transform.childCount; i++) {
-				foreach (var child in all(go.transform.GetChild(i).gameObject)) yield return child;
-			}
+			World.call(target, method);
 		}
 	}
 }

@@ -59,7 +59,7 @@ namespace UnityEngine.UI
 
 		public virtual void OnPointerClick(PointerEventData eventData)
 		{
-			if (eventData.button != PointerEventData.InputButton.Left || !IsActive() || !IsInteractable()) return;
+			if (!IsActive() || !IsInteractable()) return;
 			m_OnClick.Invoke();
 		}
 	}

@@ -8,37 +8,17 @@ namespace UnityEngine.EventSystems
 		public virtual bool IsActive() { return isActiveAndEnabled; }
 	}
 
-	public class BaseEventData
+	public class PointerEventData
 	{
-		public BaseEventData(EventSystem eventSystem) { }
-	}
+		public PointerEventData(EventSystem eventSystem) { }
 
-	public struct RaycastResult
-	{
-		public GameObject gameObject;
-		public Vector2 screenPosition;
-		public bool isValid { get { return gameObject != null; } }
-	}
-
-	public class PointerEventData : BaseEventData
-	{
-		public enum InputButton { Left = 0, Right = 1, Middle = 2 }
-
-		public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
-
-		public int pointerId;
 		public Vector2 position;
 		public Vector2 pressPosition;
 		public Vector2 delta;
-		public InputButton button;
 		public GameObject pointerPress;
 		public GameObject pointerDrag;
-		public RaycastResult pointerCurrentRaycast;
-		public RaycastResult pointerPressRaycast;
 		public bool dragging;
-		public bool useDragThreshold = true;
 		public bool eligibleForClick;
-		public int clickCount;
 		public bool IsPointerMoving() { return delta.sqrMagnitude > 0.0f; }
 	}
 
@@ -46,7 +26,6 @@ namespace UnityEngine.EventSystems
 	public interface IPointerDownHandler : IEventSystemHandler { void OnPointerDown(PointerEventData eventData); }
 	public interface IPointerUpHandler : IEventSystemHandler { void OnPointerUp(PointerEventData eventData); }
 	public interface IPointerClickHandler : IEventSystemHandler { void OnPointerClick(PointerEventData eventData); }
-	public interface IInitializePotentialDragHandler : IEventSystemHandler { void OnInitializePotentialDrag(PointerEventData eventData); }
 	public interface IBeginDragHandler : IEventSystemHandler { void OnBeginDrag(PointerEventData eventData); }
 	public interface IDragHandler : IEventSystemHandler { void OnDrag(PointerEventData eventData); }
 	public interface IEndDragHandler : IEventSystemHandler { void OnEndDrag(PointerEventData eventData); }
@@ -101,7 +80,6 @@ namespace UnityEngine.EventSystems
 					call(c as T, data);
 				} catch (Exception e) {
 					Debug.LogException(e);
-					Console.Error.WriteLine(e);
 				}
 			}
 			return any;

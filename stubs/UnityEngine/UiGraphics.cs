@@ -7,19 +7,12 @@ namespace UnityEngine.UI
 	public class VertexHelper
 	{
 		readonly List<Vector3> positions = new List<Vector3>();
-		readonly List<int> indices = new List<int>();
 
 		public int currentVertCount { get { return positions.Count; } }
-		public int currentIndexCount { get { return indices.Count; } }
 
-		public void Clear()
-		{
-			positions.Clear();
-			indices.Clear();
-		}
+		public void Clear() { positions.Clear(); }
 
 		public void AddVert(Vector3 position, Color color, Vector2 uv0) { positions.Add(position); }
-		public void AddTriangle(int idx0, int idx1, int idx2) { indices.Add(idx0); indices.Add(idx1); indices.Add(idx2); }
 	}
 
 	public abstract class Graphic : UIBehaviour
@@ -42,8 +35,6 @@ namespace UnityEngine.UI
 			vh.AddVert(new Vector3(r.xMin, r.yMax), color, new Vector2(0, 1));
 			vh.AddVert(new Vector3(r.xMax, r.yMax), color, new Vector2(1, 1));
 			vh.AddVert(new Vector3(r.xMax, r.yMin), color, new Vector2(1, 0));
-			vh.AddTriangle(0, 1, 2);
-			vh.AddTriangle(2, 3, 0);
 		}
 
 		internal bool DrawsSomething()
