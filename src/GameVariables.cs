@@ -107,8 +107,9 @@ public class GameVariables : SingletonMonoBehaviour<GameVariables> {
 	};
 
 	//! ランク名 (人口で0-4、10万人到達後は日数で5-7)
-	protected static readonly string[] rankNames = new string[] {
-		"Hamlet", "Village", "Town", "City", "Metropolis", "Capital", "Megalopolis", "Legendary City",
+	// text keys of the rank names, lowest first
+	protected static readonly string[] rankNameKeys = new string[] {
+		"5200", "5201", "5202", "5203", "5204", "5205", "5206", "5207",
 	};
 
 	public int[] LevelExperienceTable { get { return levelExperienceTable; } }
@@ -233,7 +234,7 @@ public class GameVariables : SingletonMonoBehaviour<GameVariables> {
 			float rate = (float)day / deadLineTable[cMaxCityLevel];
 			rank = rate <= 0.6f ? 7 : (rate <= 0.8f ? 6 : 5);
 		}
-		return rankNames[rank];
+		return Singleton<TranslateManager>.Instance.GetText(rankNameKeys[rank]);
 	}
 
 	public static ECityRes BlockTypeToCityRes(EBlockType t) {

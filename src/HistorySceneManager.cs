@@ -1,6 +1,6 @@
 /*
- * Slide-in history screen. EnterScene shows it over the game; ExitScene, also reached by the back
- * key, returns to the game and hides the panel once it has slid out.
+ * Slide-in history screen. ExitScene, reached by the back key, returns to the game and hides the
+ * panel once it has slid out.
  */
 using UnityEngine;
 using ELDETEC;
@@ -13,14 +13,6 @@ public class HistorySceneManager : SingletonMonoBehaviour<HistorySceneManager> {
 		this.sceneObj.gameObject.SetActive(true);
 		this.sceneObj.Init(false, false, false);
 		this.sceneObj.gameObject.SetActive(false);
-	}
-
-	[ContextMenu("EnterScene")]
-	public void EnterScene() {
-		SystemManager.Instance.ChangeScene(EScene.history);
-		this.sceneObj.gameObject.SetActive(true);
-		SoundManager.Instance.PlaySe("click");
-		this.sceneObj.SlideIn();
 	}
 
 	[ContextMenu("ExitScene")]

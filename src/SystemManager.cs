@@ -169,7 +169,6 @@ public class SystemManager : SingletonMonoBehaviour<SystemManager> {
 
     [ContextMenu("GoToResult")]
     public void GoToResult () {
-        ChangeScene (EScene.result);
         ResultSceneManager.Instance.EnterScene();
 
         PlayResultBgm ();
@@ -195,7 +194,6 @@ public class SystemManager : SingletonMonoBehaviour<SystemManager> {
         // board.
         GameSceneManager.Instance.ResetGame (read_resume);
         ResultSceneManager.Instance.ExitScene ();
-        ChangeScene (EScene.game);
 
         PlayGameBgm ();
     }

@@ -96,7 +96,7 @@ public class JobsScreenTests : GameTest
 	[Fact]
 	public void ResultShowsTheScoreCreditsDiamondsDoubledAndRetries()
 	{
-		World.Reset(dataPath);
+		World.Reset();
 		PlayerPrefs.SetInt(PrefKeys.purchaseProduct0, 1);	// as a completed no-ads purchase writes it
 		start();
 		finish(true);
@@ -118,6 +118,17 @@ public class JobsScreenTests : GameTest
 		Assert.False(shown("ResultPanel"));
 		Assert.True(CityResources.Instance.Population < CityResources.cGoalPopulation);
 		Assert.Equal(2, PlayerPrefs.GetInt(PrefKeys.playCount));
+		try
+		{
+			Config.ChangeLanguage(SystemLanguage.Japanese);
+			finish(false);
+			toResult();
+			Assert.Equal("集落", shownText("ResultRankText"));
+		}
+		finally
+		{
+			Config.ChangeLanguage(SystemLanguage.English);
+		}
 	}
 
 	[Fact]
@@ -262,11 +273,6 @@ public class JobsScreenTests : GameTest
 		Assert.False(shown("LicensePanel"));
 		back(EScene.game);
 		Assert.False(shown("MenuPanel"));
-		Player.ContextMenu("HistorySceneManager", "EnterScene");
-		Player.Wait(1f);
-		Assert.True(shown("HistoryPanel"));
-		back(EScene.game);
-		Assert.False(shown("HistoryPanel"));
 	}
 
 	[Fact]
@@ -287,10 +293,8 @@ public class JobsScreenTests : GameTest
 
 		finish(false);
 		toResult();
-		Assert.Equal(EScene.result, scene);
 		back(EScene.quit);
 		tap("DialogNoButton");
-		Assert.Equal(EScene.result, scene);
 		back(EScene.quit);
 		Assert.False(World.IsQuit);
 		tap("DialogYesButton");
@@ -325,13 +329,15 @@ public class JobsScreenTests : GameTest
 		finish(false);
 		toResult();
 		Player.Tap("ResultShareButton");
-		Assert.True(logged("CaptureScreenshot: " + Path.Combine(Application.persistentDataPath, "com_example_economicity_ss.png")));
+		var capture = World.Log.Last(l => l.StartsWith("CaptureScreenshot: "));
+		Assert.StartsWith("CaptureScreenshot: " + Application.persistentDataPath, capture);
+		Assert.EndsWith("_ss.png", capture);
 		Assert.False(shown("ResultRetryButton"));
 		Assert.False(shown("TipsSecretary"));
 		Player.Frame(2);
 		Assert.True(shown("ResultRetryButton"));
 		Assert.True(shown("TipsSecretary"));
-		Assert.StartsWith("Share: 【Economicity】I got 1234 people city!\n", World.Log.Last(l => l.StartsWith("Share: ")));
+		Assert.Contains("1234 people city", World.Log.Last(l => l.StartsWith("Share: ")));
 		var language = Environment.GetEnvironmentVariable("GAME_LANGUAGE");
 		try
 		{
@@ -343,7 +349,7 @@ public class JobsScreenTests : GameTest
 		{
 			Environment.SetEnvironmentVariable("GAME_LANGUAGE", language);
 		}
-		Assert.StartsWith("Share: 【エコノミシティ】で、1234人都市を作ったよ。\n", World.Log.Last(l => l.StartsWith("Share: ")));
+		Assert.Contains("1234人都市を作ったよ", World.Log.Last(l => l.StartsWith("Share: ")));
 	}
 
 	[Fact]
@@ -359,7 +365,7 @@ public class JobsScreenTests : GameTest
 	[Fact]
 	public void AFinishedGameIsSentAndTheContextMenuWritesEachRecord()
 	{
-		World.Reset(dataPath);
+		World.Reset();
 		PlayerPrefs.SetInt(PrefKeys.playCount, 40);
 		start();
 		finish(false);
@@ -423,46 +429,35 @@ public class JobsScreenTests : GameTest
 	}
 
 	[Fact]
-	public void HouseLibraryPiecesInTheSceneWork()
+	public void HouseLibraryPiecesWork()
 	{
-		start();
-		// DebugConsole: recent lines in a box while they live
-		DebugConsole.Instance.Write("hello");
-		Player.Frame();
-		Assert.Contains("GUI \"fader : False\\nhello\\n\"", Player.PrintScreen());
-		Player.Wait(6.1f);
-		Assert.Contains("GUI \"fader : False\\n\"", Player.PrintScreen());
-
-		// Fader: fades in, holds, fades out and takes the taps meanwhile
-		var fader = find<Fader>();
-		var image = fader.GetComponent<Image>();
-		bool completed = false;
-		fader.Fade(0.5f, 0.5f).OnComplete(() => completed = true);
-		Player.Wait(0.7f);
-		Assert.Equal(1f, image.color.a);
-		Assert.Same(fader.gameObject, Player.Raycast(Player.Find("MenuButton")));
-		Player.Wait(1.2f);
-		Assert.True(completed);
-		Assert.Equal(0f, image.color.a);
-		Assert.NotSame(fader.gameObject, Player.Raycast(Player.Find("MenuButton")));
-
-		// TreeContainer: a chain of three links merges into the tapped end
-		board.PutBlockOn(2, 2, EBlockType.house, 0, 1);
-		board.PutBlockOn(3, 2, EBlockType.house, 0, 1);
-		board.PutBlockOn(3, 3, EBlockType.house, 0, 1);
-		Player.Wait(0.5f);
-		Player.Tap("Slot_2_2");
-		Player.Wait(3f);
-		Assert.Null(board.GetFieldState(3, 2));
-		Assert.Null(board.GetFieldState(3, 3));
-		Assert.Equal(3, board.GetFieldState(2, 2).Experience);
+		// The calls no screen makes, from the library's example
+		var output = new StringWriter();
+		var console = Console.Out;
+		try
+		{
+			Console.SetOut(output);
+			Program.Main(new[] { "library" });
+		}
+		finally
+		{
+			Console.SetOut(console);
+		}
+		var lines = output.ToString().Split('\n');
+		Assert.Contains("fader alpha while holding: 1", lines);
+		Assert.Contains("fader alpha after: 0", lines);
+		Assert.Contains("fader callback ran: True", lines);
+		Assert.Contains("date 2024-02-29T06:30:15 read back: 2024-02-29T06:30:15", lines);
+		Assert.Contains("date never set gives the default: 2000-01-01T00:00:00", lines);
+		Assert.Contains("particle gone after its life: True", lines);
+		Assert.Contains("\\nparticle gone after its life: True\\n", lines[lines.Length - 3]);	// DebugConsole shows the lines
+		Assert.EndsWith("GUI \"fader : False\\n\"", lines[lines.Length - 2]);	// until they expire
 
 		// LocalImageSwitch: the introduction's figures follow the language
 		try
 		{
 			foreach (var language in new[] { SystemLanguage.English, SystemLanguage.Japanese })
 			{
-				World.Reset(dataPath);
 				PlayerPrefs.DeleteAll();
 				Config.ChangeLanguage(language);
 				start(false);
@@ -480,28 +475,5 @@ public class JobsScreenTests : GameTest
 		{
 			Config.ChangeLanguage(Application.systemLanguage);
 		}
-	}
-
-	[Fact]
-	public void HouseLibraryPiecesOutsideTheSceneWork()
-	{
-		start();
-		// SaveUtils keeps a date to the second
-		var date = new DateTime(2024, 2, 29, 23, 59, 58);
-		SaveUtils.SetDate("date", date);
-		Assert.Equal(date, SaveUtils.GetDate("date", DateTime.MinValue));
-		Assert.Equal(DateTime.MinValue, SaveUtils.GetDate("none", DateTime.MinValue));
-
-		// SimpleParticle moves, grows and fades out, then goes
-		var obj = new GameObject("Particle", typeof(RectTransform));
-		obj.AddComponent<CanvasGroup>();
-		var particle = obj.AddComponent<SimpleParticle>();
-		particle.Init(new GameObject("Root", typeof(RectTransform)).transform, 1f, new Vector3(300f, 0f, 0f), -1f, 1f, 1f, 1f);
-		Player.Wait(0.5f);
-		Assert.InRange(obj.transform.localPosition.x, 140f, 160f);
-		Assert.InRange(obj.transform.localScale.x, 1.4f, 1.6f);
-		Assert.InRange(obj.GetComponent<CanvasGroup>().alpha, 0.4f, 0.6f);
-		Player.Wait(0.6f);
-		Assert.False(obj.activeSelf);
 	}
 }

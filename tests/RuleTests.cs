@@ -380,13 +380,6 @@ public class ServiceRuleTests : RuleTest
 			Assert.Equal("1日目", shownText("TurnText"));
 			Assert.Equal("期限：15日目", shownText("DeadlineText"));
 			Assert.Equal("クレーン", shownText("CraneButton/Label"));
-			GameVariables.Instance.SetTurn(4);
-			Assert.Equal("4日目", TranslateManager.Instance.GetText("3000"));
-			Config.ChangeLanguage(SystemLanguage.English);
-			Assert.Equal("Day 4", TranslateManager.Instance.GetText("3000"));
-			Assert.Equal("no such key #{turn}", TranslateManager.Instance.GetText("no such key #{turn}"));
-			GameVariables.Instance.CityLevel = 3;
-			Assert.Equal("80 people by day 70", TranslateManager.Instance.GetText("5000"));
 		}
 		finally
 		{

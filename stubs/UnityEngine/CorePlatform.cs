@@ -72,13 +72,11 @@ namespace UnityEngine
 	/// <summary>Settable from the environment: GAME_DATA_PATH, GAME_LANGUAGE (e.g. Japanese), GAME_NETWORK ("none": offline).</summary>
 	public static class Application
 	{
-		internal static string dataPathOverride;
-
 		public static string persistentDataPath
 		{
 			get
 			{
-				return dataPathOverride ?? Environment.GetEnvironmentVariable("GAME_DATA_PATH")
+				return Environment.GetEnvironmentVariable("GAME_DATA_PATH")
 					?? Path.Combine(Directory.GetCurrentDirectory(), "save");
 			}
 		}

@@ -46,7 +46,7 @@ namespace UnityEngine
 		public static bool IsQuit { get; internal set; }
 
 		/// <summary>Destroys everything and starts again: time, random seed, log and quit flag; PlayerPrefs reread from the data path.</summary>
-		public static void Reset(string persistentDataPath = null)
+		public static void Reset()
 		{
 			foreach (var c in components)
 			{
@@ -64,7 +64,6 @@ namespace UnityEngine
 			Time.time = 0f;
 			Time.frameCount = 0;
 			Random.InitState(Random.cDefaultSeed);
-			Application.dataPathOverride = persistentDataPath;
 			PlayerPrefs.Load();
 		}
 
