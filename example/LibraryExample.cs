@@ -1,8 +1,8 @@
 /*
  * Shows the house library's calls that no screen makes, as their caller would use them, on the
- * game's scene: the scene's fader fades with a callback, SaveUtils keeps dates in PlayerPrefs, and a
- * SimpleParticle moves, grows and fades out. Each result is printed and written to the
- * DebugConsole, whose box the printed screen shows until the lines' life runs out.
+ * game's scene that Program has started: the scene's fader fades with a callback, SaveUtils keeps
+ * dates in PlayerPrefs, and a SimpleParticle moves, grows and fades out. Each result is printed and
+ * written to the DebugConsole, whose box the printed screen shows until the lines' life runs out.
  * Started by `dotnet run --project example -- library`.
  */
 using System;
@@ -15,10 +15,6 @@ public static class LibraryExample
 {
 	public static void Run()
 	{
-		World.Reset();
-		MainScene.Build();
-		Player.Frame();
-
 		// Fader: fades in for 0.5 s, holds for 1 s, fades out for 0.5 s, then calls back
 		var alpha = Fader.Instance.GetComponent<Image>();
 		bool called = false;

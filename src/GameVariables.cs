@@ -106,8 +106,7 @@ public class GameVariables : SingletonMonoBehaviour<GameVariables> {
 		100, 150, 200, 300, 400, 500, 800, 1000, 1500,
 	};
 
-	//! ランク名 (人口で0-4、10万人到達後は日数で5-7)
-	// text keys of the rank names, lowest first
+	//! ランク名のテキストキー (人口で0-4、10万人到達後は日数で5-7)
 	protected static readonly string[] rankNameKeys = new string[] {
 		"5200", "5201", "5202", "5203", "5204", "5205", "5206", "5207",
 	};

@@ -7,6 +7,7 @@
  * Labels hold text keys, applied at start.
  */
 using UnityEngine;
+using UnityEngine.Events;
 using UnityEngine.UI;
 using ELDETEC;
 
@@ -56,6 +57,12 @@ public static partial class MainScene
 	private static SlideInSceneObjController screenPanel(string name, Transform parent)
 	{
 		return image(name, parent, 0f, 0f, cWidth, cHeight).gameObject.AddComponent<SlideInSceneObjController>();
+	}
+
+	// The "back" button at the top left of a full-screen panel.
+	private static void backButton(string name, Transform parent, UnityAction on_click)
+	{
+		button(name, parent, -420f, 860f, 200f, 160f, on_click, "7005");
 	}
 
 	// A secretary portrait, animated from GameVariables' sprites.
@@ -279,7 +286,7 @@ public static partial class MainScene
 		var panel = screenPanel("StorePanel", mgr.transform);
 		var p = panel.transform;
 		set(mgr, "sceneObj", panel);
-		button("StoreBackButton", p, -420f, 860f, 200f, 160f, mgr.BackButtonCallback, "7005");
+		backButton("StoreBackButton", p, mgr.BackButtonCallback);
 		label("StoreTitle", p, 0f, 860f, 400f, 120f, "7002");
 		image("StoreDiamondIcon", p, 220f, 860f, 80f, 80f, "diamond");
 		set(mgr, "diamondText", label("StoreDiamondText", p, 380f, 860f, 220f, 100f).gameObject.AddComponent<SlideNumberEffectController>());
@@ -316,7 +323,7 @@ public static partial class MainScene
 		var panel = screenPanel("DictionaryPanel", mgr.transform);
 		var p = panel.transform;
 		set(mgr, "sceneObj", panel);
-		button("DictionaryBackButton", p, -420f, 860f, 200f, 160f, mgr.ExitScene, "7005");
+		backButton("DictionaryBackButton", p, mgr.ExitScene);
 		label("DictionaryTitle", p, 0f, 860f, 400f, 120f, "7003");
 		set(mgr, "countText", label("DictionaryCountText", p, 380f, 860f, 260f, 100f));
 
@@ -341,7 +348,7 @@ public static partial class MainScene
 		var mgr = manager<TutorialSceneManager>("TutorialScene");
 		var select = screenPanel("TutorialSelectPanel", mgr.transform);
 		set(mgr, "selectSceneObj", select);
-		button("TutorialBackButton", select.transform, -420f, 860f, 200f, 160f, mgr.ExitSelectScene, "7005");
+		backButton("TutorialBackButton", select.transform, mgr.ExitSelectScene);
 		label("TutorialTitle", select.transform, 0f, 860f, 500f, 120f, "7004");
 		var buttons_root = topAnchored("TutorialSelectButtons", select.transform, 0f, 720f, 900f);
 		var grid = buttons_root.gameObject.AddComponent<GridLayoutGroup>();
@@ -358,7 +365,7 @@ public static partial class MainScene
 
 		var contents = screenPanel("TutorialContentsPanel", mgr.transform);
 		set(mgr, "contentsSceneObj", contents);
-		button("TutorialContentsBackButton", contents.transform, -420f, 860f, 200f, 160f, mgr.ExitContentsScene, "7005");
+		backButton("TutorialContentsBackButton", contents.transform, mgr.ExitContentsScene);
 		var tutorials = new GameObject[tutorialContentKeys.Length];
 		for (int i = 0; i < tutorials.Length; ++i)
 		{
@@ -373,7 +380,7 @@ public static partial class MainScene
 		var mgr = manager<LicenseSceneManager>("LicenseScene");
 		var panel = screenPanel("LicensePanel", mgr.transform);
 		set(mgr, "sceneObj", panel);
-		button("LicenseBackButton", panel.transform, -420f, 860f, 200f, 160f, mgr.ExitScene, "7005");
+		backButton("LicenseBackButton", panel.transform, mgr.ExitScene);
 		set(mgr, "title", label("LicenseTitle", panel.transform, 0f, 860f, 560f, 120f));
 		set(mgr, "content", label("LicenseContent", panel.transform, 0f, -60f, 1000f, 1600f));
 	}
@@ -383,7 +390,7 @@ public static partial class MainScene
 		var mgr = manager<HistorySceneManager>("HistoryScene");
 		var panel = screenPanel("HistoryPanel", mgr.transform);
 		set(mgr, "sceneObj", panel);
-		button("HistoryBackButton", panel.transform, -420f, 860f, 200f, 160f, mgr.ExitScene, "7005");
+		backButton("HistoryBackButton", panel.transform, mgr.ExitScene);
 	}
 
 	//------------------------------------------------------------
