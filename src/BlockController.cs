@@ -597,6 +597,7 @@ public class BlockController : MonoBehaviour,
 			StopCoroutine (scaleCoroutine);
 		}
 		isShrinking = true;
+		isExpanding = false;
 
 		if (IsEnableSe) {
 			SoundManager.Instance.PlaySe ("MusicIsVFRPop03PyuDown"); 
@@ -613,6 +614,7 @@ public class BlockController : MonoBehaviour,
 			StopCoroutine (scaleCoroutine);
 		}
 		isExpanding = true;
+		isShrinking = false;
 
 		if (IsEnableSe) {
 			SoundManager.Instance.PlaySe ("MusicIsVFRPop03Pyu"); 
@@ -635,7 +637,7 @@ public class BlockController : MonoBehaviour,
 			float a = animationCurve.Evaluate (t);
 			Vector3 scale = ELDETEC.Mathf.Lerp (start_scale, target_scale, a);
 			cachedTransform.localScale = scale;
-			expandCounter -= Time.fixedDeltaTime;
+			expandCounter -= Time.deltaTime;
 			yield return null;
 		}
 		cachedTransform.localScale = target_scale;
@@ -654,7 +656,7 @@ public class BlockController : MonoBehaviour,
 			Vector3 scale = ELDETEC.Mathf.Lerp (start_scale, target_scale, a);
 			cachedTransform.localScale = scale;
 
-			shrinkCounter -= Time.fixedDeltaTime;
+			shrinkCounter -= Time.deltaTime;
 			yield return null;
 		}
 		cachedTransform.localScale = target_scale;

@@ -131,7 +131,10 @@ public class CityResGenEffectManager : ELDETEC.SingletonMonoBehaviour<CityResGen
 				return pooledTextEffect[i];
 			}
         }
-        return null;
+		GameObject obj	= Instantiate(textEffectPrehab, this.transform) as GameObject;
+		obj.SetActive(true);
+		pooledTextEffect.Add(obj.GetComponent<CityResGenEffect>());
+		return pooledTextEffect[pooledTextEffect.Count-1];
 	}
 
 	protected CityResGenIconEffect birthIconEffect() {
@@ -141,6 +144,9 @@ public class CityResGenEffectManager : ELDETEC.SingletonMonoBehaviour<CityResGen
 				return pooledIconEffect[i];
 			}
         }
-        return null;
+		GameObject obj	= Instantiate(iconEffectPrehab, this.transform) as GameObject;
+		obj.SetActive(true);
+		pooledIconEffect.Add(obj.GetComponent<CityResGenIconEffect>());
+		return pooledIconEffect[pooledIconEffect.Count-1];
 	}
 }

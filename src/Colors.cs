@@ -35,7 +35,7 @@ public static class Colors
     public static readonly Color[] level = new Color[]
             {
                 Utils.GetRgbColor(0xb5d4ff),
-                Utils.GetRgbColor(0xb5ff),
+                Utils.GetRgbColor(0xb5f0ff),
                 Utils.GetRgbColor(0xb5fff0),
                 Utils.GetRgbColor(0xb5ffd4),
                 Utils.GetRgbColor(0xcaffb5),

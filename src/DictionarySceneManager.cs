@@ -23,7 +23,7 @@ public class DictionarySceneManager : SingletonMonoBehaviour<DictionarySceneMana
     [SerializeField]
     protected GridLayoutGroup gridLayoutGroup;
 
-    protected static bool isLoaded = false;
+    protected bool isLoaded = false;
     protected DictionaryItemController[] itemCtrls;
 
     // Use this for initialization

@@ -163,7 +163,7 @@ public class LevelUpPromotionSceneManager : SingletonMonoBehaviour<LevelUpPromot
 
 		// 住人が10人を超えたら、どこかの住人がコノミちゃんになる
 		if (numResidents > 10) {
-			this.residents[0].SetKonomiSprite();
+			System.Array.Find(this.residents, r => r.gameObject.activeSelf).SetKonomiSprite();
 		}
 
 		// 達成しましたテキストを表示する

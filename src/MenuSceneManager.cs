@@ -34,7 +34,6 @@ public class MenuSceneManager : SingletonMonoBehaviour<MenuSceneManager> {
 	public void ExitScene() {
 		SystemManager.Instance.ChangeScene(EScene.game);
 		SoundManager.Instance.PlaySe("rotate");
-		this.sceneObj.SlideOut();
 		this.sceneObj.SlideOut().OnComplete(() => {
 			this.sceneObj.gameObject.SetActive(false);
 		});

@@ -216,8 +216,8 @@ public class PlayRecordManager : ELDETEC.SingletonMonoBehaviour<PlayRecordManage
         for ( int i = 0; i < 2; i++ ) {
             playRecordObj["useItem" + i.ToString()] = record.useItems[i];
         }
-        // Saves asynchronously with no callback, so the method returns before the upload finishes.
-        playRecordObj.SaveAsync();
+        // Saves asynchronously; the callback records whether the upload succeeded.
+        playRecordObj.SaveAsync( ( NCMBException e ) => { sendState = e == null ? ESendState.succeeded : ESendState.failed; } );
     }
 
     /// <summary>
@@ -256,6 +256,7 @@ public class PlayRecordManager : ELDETEC.SingletonMonoBehaviour<PlayRecordManage
             Debug.Log( "query find success" );
 
             writePlayRecord( obj_list );
+            receiveState = EReceiveState.succeeded;
             return;
         } );
     }

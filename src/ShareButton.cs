@@ -21,6 +21,8 @@ public class ShareButton : MonoBehaviour
 	/// </summary>
 	protected float[] prevHidingObjAlphas;
 
+	protected bool isCapturing;
+
 	string imageName = "com_example_economicity_ss.png";
 	string imagePath { get { return Path.Combine(Application.persistentDataPath, imageName); } }
 
@@ -32,7 +34,8 @@ public class ShareButton : MonoBehaviour
 	public void ClickCallback()
 	{
 		SingletonMonoBehaviour<SoundManager>.Instance.PlaySe("click");
-		
+		if (isCapturing) return;
+		isCapturing = true;
 		StartCoroutine(captureAndShare());
 	}
 
@@ -80,6 +83,7 @@ public class ShareButton : MonoBehaviour
 		{
 			hidingObj[i].alpha = prevHidingObjAlphas[i];
 		}
+		isCapturing = false;
 	}
 
 	private void deleteSS() 
@@ -116,7 +120,7 @@ public class ShareButton : MonoBehaviour
 			share_message = "【Economicity】I got " + SingletonMonoBehaviour<CityResources>.Instance.Population.ToString() +" people city!\n";
 			if(SingletonMonoBehaviour<CityResources>.Instance.IsOverGoalPopulation())
 			{
-				share_message = "【Economicity】I reached 100,000 people on day " + SingletonMonoBehaviour<GameVariables>.Instance.Over100000Day.ToString() +"\n";
+				share_message += "【Economicity】I reached 100,000 people on day " + SingletonMonoBehaviour<GameVariables>.Instance.Over100000Day.ToString() +"\n";
                 if (!SingletonMonoBehaviour<GameVariables>.Instance.IsUseEnhancedBuilding())
                 {
                     share_message += "And no reinfored buildings!! \n";
@@ -127,6 +131,12 @@ public class ShareButton : MonoBehaviour
 		share_message += "\n#Economicity\n";
 
 		SocialConnector.SocialConnector.Share(share_message, share_url, imagePath);
+	}
+
+	void OnDisable()
+	{
+		// A capture stopped with the screen lets the next tap start a new one.
+		isCapturing = false;
 	}
 
 	private void OnApplicationQuit() 

@@ -503,7 +503,7 @@ public class StockFieldController : MonoBehaviour, IDropHandler
 		int empty_count = 0;
 		for(int i = 0; i < currStockArray.Length; i++)
 		{
-			if(currStockArray[i] == null)
+			while(i + empty_count < currStockArray.Length && currStockArray[i + empty_count] == null)
 			{
 				++empty_count;
 			}
@@ -541,7 +541,7 @@ public class StockFieldController : MonoBehaviour, IDropHandler
 		var empty_count = arrangeArray();
 
 		// Entries from insert_index onward move one slot right, and the last one is overwritten.
-		// The insert index is then limited to the gap count before the block is stored.
+		// The insert index is then limited to the live block count before the block is stored.
 		for(int i = currStockArray.Length - 2; i >= 0; i--)
 		{
 			if(i >= insert_index) 
@@ -550,7 +550,7 @@ public class StockFieldController : MonoBehaviour, IDropHandler
 			}
 		}
 
-		insert_index = UnityEngine.Mathf.Min(empty_count, insert_index);
+		insert_index = UnityEngine.Mathf.Min(currStockArray.Length - empty_count, insert_index);
 
 		currStockArray[insert_index] = bctrl;
 	}

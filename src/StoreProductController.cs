@@ -145,12 +145,14 @@ public class StoreProductController : MonoBehaviour
 		if (using_build_id == productId)
 		{
 			image.color = Colors.openClose[0];
-			Debug.Assert(toggleButton.GoToOnImmediately());
+			bool is_on = toggleButton.GoToOnImmediately();
+			Debug.Assert(is_on);
 		}
 		else
 		{
 			image.color = Colors.openClose[1];
-			Debug.Assert(toggleButton.GoToOffImmediately());
+			bool is_off = toggleButton.GoToOffImmediately();
+			Debug.Assert(is_off);
 		}
 	}
 

@@ -34,10 +34,10 @@ public class StoreSceneManager : SingletonMonoBehaviour<StoreSceneManager> {
     protected int[] productIds = {40, 41, 42, 43, 44, 45, 46, 47, 48, 49, 50, 51, 64, 65, 66, 67, 68, 69, 70, 71, 72, 73, 74, 75, 52, 53, 54, 55, 56, 57, 58, 59, 60, 61, 62, 63};
 
     /// <summary>
-    /// Static, so the product entries are instantiated once per run no matter how often the shop is
-    /// opened.
+    /// Per instance, so the product entries are instantiated once per scene load no matter how often
+    /// the shop is opened.
     /// </summary>
-    protected static bool isLoaded = false;
+    protected bool isLoaded = false;
 
     protected StoreProductController[] productCtrls;
 

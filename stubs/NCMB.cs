@@ -23,8 +23,8 @@ namespace NCMB
 			set { fields[key] = value; }
 		}
 
-		//! 今の値を保存する (二度目からは同じ保存先を更新する)
-		public void SaveAsync()
+		//! 今の値を保存する (二度目からは同じ保存先を更新する); 済んだら callback に結果を渡す
+		public void SaveAsync(Action<NCMBException> callback = null)
 		{
 			if (saved == null)
 			{
@@ -35,6 +35,10 @@ namespace NCMB
 			foreach (var pair in fields)
 			{
 				saved.fields[pair.Key] = pair.Value;
+			}
+			if (callback != null)
+			{
+				callback(null);
 			}
 		}
 

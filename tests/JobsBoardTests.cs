@@ -52,6 +52,25 @@ public class JobsBoardTests : GameTest
 		var now = stock.CurrStockArray;
 		Assert.Equal(row.Skip(1), now.Take(3));
 		Assert.DoesNotContain(now[3], row);
+
+		// two neighbouring gaps close without losing the block behind them
+		row = stock.CurrStockArray.ToArray();
+		stock.RemoveStockedBlock(row[1]);
+		stock.RemoveStockedBlock(row[2]);
+		stock.RequestArrange();
+		Player.Wait(3f);
+		Assert.Equal(new[] { row[0], row[3] }, stock.CurrStockArray.Take(2));
+		Assert.DoesNotContain(null, stock.CurrStockArray);
+		// a block from outside dropped on the last slot of a row with one gap goes behind the others
+		row = stock.CurrStockArray.ToArray();
+		stock.RemoveStockedBlock(row[1]);
+		row[1].CachedTransform.position = row[3].CachedTransform.position;
+		Assert.True(stock.Drop(row[1]));
+		Assert.Equal(new[] { row[0], row[2], row[3], row[1] }, stock.CurrStockArray);
+
+		// more effects than the pools hold at once
+		for (int i = 0; i < 31; i++) CityResGenEffectManager.Instance.BirthText(Vector3.zero, "1", Color.white);
+		for (int i = 0; i < 27; i++) CityResGenEffectManager.Instance.BirthIcon(EBlockType.house, Vector3.zero, 4);
 	}
 
 	[Fact]

@@ -135,6 +135,9 @@ public class JobsScreenTests : GameTest
 	public void StoreSellsBuildingsForDiamondsAndSwitchesThemOnTheField()
 	{
 		start();
+		tap("MenuButton");
+		tap("MenuStoreButton");
+		start();	// the scene loaded a second time builds its list again
 		board.PutBlockOn(2, 2, EBlockType.house, 2, 4);
 		GameVariables.Instance.AddNumDiamond(150);
 		tap("MenuButton");
@@ -174,6 +177,9 @@ public class JobsScreenTests : GameTest
 	public void DictionaryShowsAllBuildingsAndCountsTheOpenedOnes()
 	{
 		start();
+		tap("MenuButton");
+		tap("MenuDictionaryButton");
+		start();	// the scene loaded a second time builds its list again
 		GameVariables.Instance.SetBuildingOpen(50, true);
 		tap("MenuButton");
 		tap("MenuDictionaryButton");
@@ -342,14 +348,16 @@ public class JobsScreenTests : GameTest
 		try
 		{
 			Environment.SetEnvironmentVariable("GAME_LANGUAGE", "Japanese");
-			Player.Tap("ResultShareButton");
-			Player.Frame(2);
+			find<ShareButton>().ClickCallback();
+			find<ShareButton>().ClickCallback();	// a second tap before the first capture is done
+			Player.Frame(3);
 		}
 		finally
 		{
 			Environment.SetEnvironmentVariable("GAME_LANGUAGE", language);
 		}
 		Assert.Contains("1234人都市を作ったよ", World.Log.Last(l => l.StartsWith("Share: ")));
+		Assert.True(shown("ResultRetryButton"));
 	}
 
 	[Fact]
@@ -383,6 +391,7 @@ public class JobsScreenTests : GameTest
 			Directory.SetCurrentDirectory(cwd);
 		}
 		Assert.True(logged("Complete writePlayRecord"));
+		Assert.Equal(PlayRecordManager.EReceiveState.succeeded, PlayRecordManager.Instance.ReceiveState);
 		var lines = File.ReadAllLines(Path.Combine(folder, SystemInfo.deviceUniqueIdentifier + "41.csv"));
 		Assert.Equal(9 + 20 * 7 + 2, lines.Length);
 		Assert.Equal(new[] { SystemInfo.deviceUniqueIdentifier, "41", "0", CityResources.Instance.Population.ToString() }, lines.Take(4));
@@ -452,6 +461,13 @@ public class JobsScreenTests : GameTest
 		Assert.Contains("particle gone after its life: True", lines);
 		Assert.Contains("\\nparticle gone after its life: True\\n", lines[lines.Length - 3]);	// DebugConsole shows the lines
 		Assert.EndsWith("GUI \"fader : False\\n\"", lines[lines.Length - 2]);	// until they expire
+
+		// TreeContainer: clearing a root empties its own child list too
+		var tree = new ELDETEC.TreeContainer<int>(0);
+		tree.Add(1).Add(2);
+		tree.Add(3);
+		tree.Clear();
+		Assert.Equal(0, tree.CountAllChildren);
 
 		// LocalImageSwitch: the introduction's figures follow the language
 		try

@@ -58,7 +58,7 @@ namespace ELDETEC {
 		/// Determine whether the specified value is included
 		/// </summary>
 		public bool Contains(T v) {
-			if( this.Value.Equals(v) ) return true;
+			if( EqualityComparer<T>.Default.Equals(this.Value, v) ) return true;
 			foreach (var child in GetChildren() ) {
 				if( child.Contains(v) ) {
 					return true;
@@ -196,7 +196,7 @@ namespace ELDETEC {
 		/// search for child node
 		/// </summary>
 		static TreeContainer<T> searchChild(TreeContainer<T> t, T v) {
-			if ( t.Value.Equals(v) ) return t;
+			if ( EqualityComparer<T>.Default.Equals(t.Value, v) ) return t;
 			foreach ( var child in t.GetChildren() ) {
 				var ret = searchChild(child, v);
 				if ( ret != null ) return ret;
@@ -210,12 +210,13 @@ namespace ELDETEC {
 		static void clear(TreeContainer<T> node) {
 			if ( ! node.HasChild ) return;
 			// Each direct child is recursed into first, then loses its parent link and its own
-			// child list; this node's list is left as it is.
+			// child list; this node's list is emptied last.
 			foreach ( var child in node.GetChildren() ) {
 				clear(child);
 				child.parent = null;
 				child.GetChildren().Clear();
 			}
+			node.children.Clear();
 		}
 	
 		/// <summary>
