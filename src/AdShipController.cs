@@ -87,7 +87,7 @@ public class AdShipController : MonoBehaviour, IPointerClickHandler
 		this.previousTime 	= Time.time;
 		this.cachedTransform	= this.transform;
 
-		if( SingletonMonoBehaviour<GameVariables>.Instance.isDebugAdShip )
+		if( GameVariables.Instance.isDebugAdShip )
 		{
 			this.duration	= 0f;
 			this.speed 		= 200f;
@@ -129,8 +129,8 @@ public class AdShipController : MonoBehaviour, IPointerClickHandler
 
 		if( this.isRequestBgmRestart )
 		{
-			SingletonMonoBehaviour<SoundManager>.Instance.StopBgm();
-			SingletonMonoBehaviour<SystemManager>.Instance.PlayGameBgm();
+			SoundManager.Instance.StopBgm();
+			SystemManager.Instance.PlayGameBgm();
 			this.isRequestBgmRestart = false;
 		}
 	}
@@ -197,10 +197,10 @@ public class AdShipController : MonoBehaviour, IPointerClickHandler
 	/// </summary>
 	public virtual void OnPointerClick(PointerEventData event_data)
 	{
-		SingletonMonoBehaviour<SystemManager>.Instance.ChangeScene(EScene.adship);
+		SystemManager.Instance.ChangeScene(EScene.adship);
 
-		string message = Singleton<TranslateManager>.Instance.GetText("2200");
-		SingletonMonoBehaviour<CommonDialogManagerEx>.Instance.SetDialog(
+		string message = TranslateManager.Instance.GetText("2200");
+		CommonDialogManagerEx.Instance.SetDialog(
 			message,
 			() => {
 				this.showRewardVideo();
@@ -209,7 +209,7 @@ public class AdShipController : MonoBehaviour, IPointerClickHandler
 				this.returnToCruise();
 			}
 		);
-		SingletonMonoBehaviour<CommonDialogManagerEx>.Instance.EnterDialog();
+		CommonDialogManagerEx.Instance.EnterDialog();
 		this.changeState(EState.dialog);
 
 		// ダイアログを有効化して広告を見ますか？
@@ -222,7 +222,7 @@ public class AdShipController : MonoBehaviour, IPointerClickHandler
 	/// </summary>
 	private void returnToCruise()
 	{
-		SingletonMonoBehaviour<SystemManager>.Instance.ChangeScene(EScene.game);	// ポーズからゲームに戻る
+		SystemManager.Instance.ChangeScene(EScene.game);	// ポーズからゲームに戻る
 		this.changeState(EState.cruise);
 	}
 
@@ -233,7 +233,7 @@ public class AdShipController : MonoBehaviour, IPointerClickHandler
 	[ContextMenu("Add Diamond Reward")]
 	private void addDiamondReward()
 	{
-		SingletonMonoBehaviour<GameVariables>.Instance.AddNumDiamond(300);
+		GameVariables.Instance.AddNumDiamond(300);
 	}
 
 	/// <summary>
@@ -242,16 +242,16 @@ public class AdShipController : MonoBehaviour, IPointerClickHandler
 	/// </summary>
 	private void showRewardVideo()
 	{
-		SingletonMonoBehaviour<SystemManager>.Instance.ChangeScene(EScene.game);	// ポーズからゲームに戻る
-		SingletonMonoBehaviour<SoundManager>.Instance.StopFadeIntroLoopBgm(1f);
+		SystemManager.Instance.ChangeScene(EScene.game);	// ポーズからゲームに戻る
+		SoundManager.Instance.StopFadeIntroLoopBgm(1f);
 
 		bool has_seen_video = false;
 
-		SingletonMonoBehaviour<AdListener>.Instance.userCallbackOnReward = ()	// ネット切れたらコールバックが返ってこず、ポーズが永続するので、再起動で直るようにしておきたい
+		AdListener.Instance.userCallbackOnReward = ()	// ネット切れたらコールバックが返ってこず、ポーズが永続するので、再起動で直るようにしておきたい
 			=> {
 				has_seen_video = true;
 			};
-		SingletonMonoBehaviour<AdListener>.Instance.userCallbackOnRewardClose = ()	// ネット切れたらコールバックが返ってこず、ポーズが永続するので、再起動で直るようにしておきたい
+		AdListener.Instance.userCallbackOnRewardClose = ()	// ネット切れたらコールバックが返ってこず、ポーズが永続するので、再起動で直るようにしておきたい
 			=> {
 				this.isRequestBgmRestart = true;
 				if (has_seen_video)
@@ -259,7 +259,7 @@ public class AdShipController : MonoBehaviour, IPointerClickHandler
 					this.isRequestReward = true;
 				}
 			};
-		SingletonMonoBehaviour<AdListener>.Instance.ShowRewardBasedVideo();
+		AdListener.Instance.ShowRewardBasedVideo();
 		this.isDialoging = false;
 		this.changeState(EState.finish);
 	}

@@ -312,7 +312,7 @@ public class BlockUnitController:
 
 			if(MergeLinkCount >= 4){
 				SoundManager.Instance.PlaySe("bonus");
-				levelUpText.text = Singleton<TranslateManager>.Instance.GetText("1150") + "\nx " + (mergeLinkBonus).ToString();
+				levelUpText.text = TranslateManager.Instance.GetText("1150") + "\nx " + (mergeLinkBonus).ToString();
 				levelUpText.gameObject.SetActive(true);
 			}else{
 				changeState(EState.experience);

@@ -39,7 +39,7 @@ public class ContinueSceneManager : ELDETEC.SingletonMonoBehaviour<ContinueScene
         if(isRequestBgmRestart)
         {
             ELDETEC.SingletonMonoBehaviour<ELDETEC.SoundManager>.Instance.StopBgm();
-            ELDETEC.SingletonMonoBehaviour<SystemManager>.Instance.PlayGameBgm();
+            SystemManager.Instance.PlayGameBgm();
             isRequestBgmRestart = false;
         }
     }
@@ -73,22 +73,22 @@ public class ContinueSceneManager : ELDETEC.SingletonMonoBehaviour<ContinueScene
     {
         if (mode == EMode.overTurn)
         {
-            ELDETEC.SingletonMonoBehaviour<GameSceneManager>.Instance.EnableIgnoreDeadline();
+            GameSceneManager.Instance.EnableIgnoreDeadline();
             GameVariables.Instance.OverDeadlinePopulation = CityResources.Instance.Population;
         }
         else
         {
-            ELDETEC.SingletonMonoBehaviour<GameSceneManager>.Instance.EnableIgnoreDeadline();
+            GameSceneManager.Instance.EnableIgnoreDeadline();
             GameVariables.Instance.IsIgnore100000people = true;
             GameVariables.Instance.Over100000Day = GameVariables.Instance.Turn;
         }
         ExitScene(null);
-        ELDETEC.SingletonMonoBehaviour<GameSceneManager>.Instance.GoToIdleFromContinue();
+        GameSceneManager.Instance.GoToIdleFromContinue();
     }
 
     public void NoCallback()
     {
-        ELDETEC.SingletonMonoBehaviour<GameSceneManager>.Instance.GoToFinished();
+        GameSceneManager.Instance.GoToFinished();
 
     }
 

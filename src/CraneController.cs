@@ -50,7 +50,7 @@ public class CraneController : MonoBehaviour {
 		this.DisappearForCancel();
 
 		// ゲームマネージャに閉塞判定の確認を依頼する
-		ELDETEC.SingletonMonoBehaviour<GameSceneManager>.Instance.RequestJudgeFinish();
+		GameSceneManager.Instance.RequestJudgeFinish();
 	}
 
 	/// <summary> 消える </summary>
@@ -58,6 +58,6 @@ public class CraneController : MonoBehaviour {
 		this.gameObject.SetActive(false);
 
 		// 説明シーンを消す
-		ELDETEC.SingletonMonoBehaviour<ItemSceneManager>.Instance.ExitScene();
+		ItemSceneManager.Instance.ExitScene();
 	}
 }

@@ -46,7 +46,7 @@ public class DictionarySceneManager : SingletonMonoBehaviour<DictionarySceneMana
     [ContextMenu("EnterScene")]
     public void EnterScene()
     {
-        ELDETEC.SingletonMonoBehaviour<SystemManager>.Instance.ChangeScene(EScene.dictionary);
+        SystemManager.Instance.ChangeScene(EScene.dictionary);
 
         sceneObj.gameObject.SetActive(true);
         ELDETEC.SingletonMonoBehaviour<ELDETEC.SoundManager>.Instance.PlaySe("click");
@@ -76,7 +76,7 @@ public class DictionarySceneManager : SingletonMonoBehaviour<DictionarySceneMana
     [ContextMenu("ExitScene")]
     public void ExitScene()
     {
-        ELDETEC.SingletonMonoBehaviour<SystemManager>.Instance.ChangeScene(EScene.menu);
+        SystemManager.Instance.ChangeScene(EScene.menu);
         ELDETEC.SingletonMonoBehaviour<ELDETEC.SoundManager>.Instance.PlaySe("rotate");
         sceneObj.SlideOut().OnComplete(() =>
         {

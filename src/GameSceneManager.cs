@@ -188,7 +188,7 @@ public class GameSceneManager : SingletonMonoBehaviour<GameSceneManager>
 			gameField.SetBlocksRaycasts(blocksRaycasts: true);
 			stockField.SetBlocksRaycasts(b: true);
 			gameField.SetNormalMode();
-			turnText.text = Singleton<TranslateManager>.Instance.GetText("3000");
+			turnText.text = TranslateManager.Instance.GetText("3000");
 		}
 		if (isRequestJudgeFinish)
 		{
@@ -197,19 +197,19 @@ public class GameSceneManager : SingletonMonoBehaviour<GameSceneManager>
 				float fade_time = 5f;
 				if (finishReason == EFinishReason.successed)
 				{
-					SingletonMonoBehaviour<ConfettiManager>.Instance.Emit();
-					SingletonMonoBehaviour<SoundManager>.Instance.PlaySe("cheer");
-					SingletonMonoBehaviour<GameVariables>.Instance.Over100000Day = SingletonMonoBehaviour<GameVariables>.Instance.Turn;
+					ConfettiManager.Instance.Emit();
+					SoundManager.Instance.PlaySe("cheer");
+					GameVariables.Instance.Over100000Day = GameVariables.Instance.Turn;
 				}
 				else
 				{
 					fade_time = 3f;
 				}
-				SingletonMonoBehaviour<SoundManager>.Instance.StopFadeIntroLoopBgm(fade_time);
-				if (!SingletonMonoBehaviour<GameVariables>.Instance.IsIgnore100000people && !SingletonMonoBehaviour<GameVariables>.Instance.IsIgnoreDeadline)
+				SoundManager.Instance.StopFadeIntroLoopBgm(fade_time);
+				if (!GameVariables.Instance.IsIgnore100000people && !GameVariables.Instance.IsIgnoreDeadline)
 				{
 					GameStateData data = calcCurrGameStateData();
-					SingletonMonoBehaviour<GameVariables>.Instance.AddHistory(data);
+					GameVariables.Instance.AddHistory(data);
 				}
 				changeState(EState.confetti);
 			}
@@ -328,7 +328,7 @@ public class GameSceneManager : SingletonMonoBehaviour<GameSceneManager>
 		int num = GameVariables.Instance.CalcLevel(CityResources.Instance.Population);
 		if (GameVariables.Instance.CityLevel != 18 && GameVariables.Instance.CityLevel < num)
 		{
-			SingletonMonoBehaviour<SoundManager>.Instance.PlaySe("cityLevelUp");
+			SoundManager.Instance.PlaySe("cityLevelUp");
 			levelUp(num);
 			LevelUpPromotionSceneManager.Instance.EnterScene();
 			changeState(EState.levelUp);
@@ -441,9 +441,9 @@ public class GameSceneManager : SingletonMonoBehaviour<GameSceneManager>
 		{
 			finishedTextEffect.SetActive(true);
 			string[] array = new string[4] { "3100", "3101", "3102", "3103" };
-			finishReasonTextEffect.GetComponent<Text>().text = Singleton<TranslateManager>.Instance.GetText(array[(int)finishReason]);
+			finishReasonTextEffect.GetComponent<Text>().text = TranslateManager.Instance.GetText(array[(int)finishReason]);
 		}
-		if (!SingletonMonoBehaviour<ConfettiManager>.Instance.IsEmitting() && stateTimer > 3f)
+		if (!ConfettiManager.Instance.IsEmitting() && stateTimer > 3f)
 		{
 			if (finishReason == EFinishReason.overTurn)
 			{
@@ -457,7 +457,7 @@ public class GameSceneManager : SingletonMonoBehaviour<GameSceneManager>
 			}
 			if (!GameVariables.Instance.IsPurchasedNoAdsAndTwice)
 			{
-				SingletonMonoBehaviour<AdListener>.Instance.ShowInterstitial();
+				AdListener.Instance.ShowInterstitial();
 			}
 			changeState(EState.finished);
 		}
@@ -495,7 +495,7 @@ public class GameSceneManager : SingletonMonoBehaviour<GameSceneManager>
 		levelText.text = "Lv. " + (level + 1);
 		if (!GameVariables.Instance.IsIgnoreDeadline)
 		{
-			deadlineText.text = Singleton<TranslateManager>.Instance.GetText("5010");
+			deadlineText.text = TranslateManager.Instance.GetText("5010");
 		}
 		BlockRandomRate.ChangeLevel(level);
 		CityResources.Instance.UpdateNextPopulation();
@@ -709,7 +709,7 @@ public class GameSceneManager : SingletonMonoBehaviour<GameSceneManager>
 			GameVariables.Instance.SetIsUseEnhancedBuilding(is_use: true);
 		}
 		CityResources.Instance.InitializeCityResources();
-		turnText.text = Singleton<TranslateManager>.Instance.GetText("3000");
+		turnText.text = TranslateManager.Instance.GetText("3000");
 		LevelUpPromotionSceneManager.Instance.ExitImmediately();
 		prevGameStateData = null;
 		currGameStateData = null;

@@ -233,7 +233,7 @@ public class GameVariables : SingletonMonoBehaviour<GameVariables> {
 			float rate = (float)day / deadLineTable[cMaxCityLevel];
 			rank = rate <= 0.6f ? 7 : (rate <= 0.8f ? 6 : 5);
 		}
-		return Singleton<TranslateManager>.Instance.GetText(rankNameKeys[rank]);
+		return TranslateManager.Instance.GetText(rankNameKeys[rank]);
 	}
 
 	public static ECityRes BlockTypeToCityRes(EBlockType t) {

@@ -64,9 +64,9 @@ public class ItemButtonController : MonoBehaviour {
 		this.updatePrice();
 
 		// 資源を戻す
-		ELDETEC.SingletonMonoBehaviour<CityResources>.Instance.Add(ECityRes.coin, this.price);
-		ELDETEC.SingletonMonoBehaviour<CityResources>.Instance.Add(ECityRes.wood, this.price);
-		ELDETEC.SingletonMonoBehaviour<CityResources>.Instance.Add(ECityRes.screw, this.price);
+		CityResources.Instance.Add(ECityRes.coin, this.price);
+		CityResources.Instance.Add(ECityRes.wood, this.price);
+		CityResources.Instance.Add(ECityRes.screw, this.price);
 	}
 
 	/// <summary>
@@ -114,15 +114,15 @@ public class ItemButtonController : MonoBehaviour {
 		// ・三つの資源が足りない
 		//--------------------------------------------------
 		this.IsPurchasable = true;
-		if (this.price > ELDETEC.SingletonMonoBehaviour<CityResources>.Instance.Coin) { this.IsPurchasable = false; }
-		if (this.price > ELDETEC.SingletonMonoBehaviour<CityResources>.Instance.Wood) { this.IsPurchasable = false; }
-		if (this.price > ELDETEC.SingletonMonoBehaviour<CityResources>.Instance.Screw) { this.IsPurchasable = false; }
+		if (this.price > CityResources.Instance.Coin) { this.IsPurchasable = false; }
+		if (this.price > CityResources.Instance.Wood) { this.IsPurchasable = false; }
+		if (this.price > CityResources.Instance.Screw) { this.IsPurchasable = false; }
 
 		// 行動の条件を判定する
 		bool cond = this.IsPurchasable;
 		if (this.itemType == EItemType.crane) {
 			// クレーンは、何かブロックが置かれていたら置けない
-			cond = cond && !ELDETEC.SingletonMonoBehaviour<GameSceneManager>.Instance.IsGameFieldFilled();
+			cond = cond && !GameSceneManager.Instance.IsGameFieldFilled();
 		}
 
 		this.SetEnable(cond);
@@ -141,18 +141,18 @@ public class ItemButtonController : MonoBehaviour {
 	public void OnClick() {
 		ELDETEC.SingletonMonoBehaviour<ELDETEC.SoundManager>.Instance.PlaySe("click");
 
-		ELDETEC.SingletonMonoBehaviour<PlayRecordManager>.Instance.PushItemCount(this.itemType, ELDETEC.SingletonMonoBehaviour<GameVariables>.Instance.Turn);
+		PlayRecordManager.Instance.PushItemCount(this.itemType, GameVariables.Instance.Turn);
 
 		// 種類毎の処理に移る
 		switch (this.itemType) {
-		case EItemType.crane: ELDETEC.SingletonMonoBehaviour<GameSceneManager>.Instance.GoToCrane(); break;
-		case EItemType.dozer: ELDETEC.SingletonMonoBehaviour<GameSceneManager>.Instance.GoToDozer(); break;
+		case EItemType.crane: GameSceneManager.Instance.GoToCrane(); break;
+		case EItemType.dozer: GameSceneManager.Instance.GoToDozer(); break;
 		}
 
 		// 使用したので、値段を消費する
-		ELDETEC.SingletonMonoBehaviour<CityResources>.Instance.Add(ECityRes.coin, -this.price);
-		ELDETEC.SingletonMonoBehaviour<CityResources>.Instance.Add(ECityRes.wood, -this.price);
-		ELDETEC.SingletonMonoBehaviour<CityResources>.Instance.Add(ECityRes.screw, -this.price);
+		CityResources.Instance.Add(ECityRes.coin, -this.price);
+		CityResources.Instance.Add(ECityRes.wood, -this.price);
+		CityResources.Instance.Add(ECityRes.screw, -this.price);
 
 		// 使用回数をカウントし、金額を更新する
 		this.useCount++;

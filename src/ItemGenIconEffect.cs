@@ -3,7 +3,7 @@ using UnityEngine.UI;
 
 public class ItemGenIconEffect : CityResGenIconEffect {
 	public void Set(EItemType t, Vector3 target_world_pos, int num) {
-		this.image.sprite = ELDETEC.SingletonMonoBehaviour<GameVariables>.Instance.ItemIcons[(int)t];
+		this.image.sprite = GameVariables.Instance.ItemIcons[(int)t];
 
 		this.localTargetPos = this.cachedTransform.parent.InverseTransformPoint(target_world_pos);
 

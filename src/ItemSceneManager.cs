@@ -37,21 +37,21 @@ public class ItemSceneManager : SingletonMonoBehaviour<ItemSceneManager> {
 		this.craneCtrl.gameObject.SetActive(false);
 		this.pickelCtrl.gameObject.SetActive(false);
 		this.undoExecButton.SetActive(true);
-		this.explanationText.text = Singleton<TranslateManager>.Instance.GetText("1302");
+		this.explanationText.text = TranslateManager.Instance.GetText("1302");
 	}
 	public void SetCraneMode() {
 		this.mode = EMode.crane;
 		this.craneCtrl.gameObject.SetActive(true);
 		this.pickelCtrl.gameObject.SetActive(false);
 		this.undoExecButton.SetActive(false);
-		this.explanationText.text = Singleton<TranslateManager>.Instance.GetText("1300");
+		this.explanationText.text = TranslateManager.Instance.GetText("1300");
 	}
 	public void SetPickelMode() {
 		this.mode = EMode.pickel;
 		this.craneCtrl.gameObject.SetActive(false);
 		this.pickelCtrl.gameObject.SetActive(true);
 		this.undoExecButton.SetActive(false);
-		this.explanationText.text = Singleton<TranslateManager>.Instance.GetText("1301");
+		this.explanationText.text = TranslateManager.Instance.GetText("1301");
 	}
 
 	void Start() {
@@ -65,13 +65,13 @@ public class ItemSceneManager : SingletonMonoBehaviour<ItemSceneManager> {
 	public void Cancel() {
 		switch (this.mode) {
 		case EMode.crane:
-			ELDETEC.SingletonMonoBehaviour<GameSceneManager>.Instance.CancelCraneFishing();
+			GameSceneManager.Instance.CancelCraneFishing();
 			break;
 		case EMode.pickel:
-			ELDETEC.SingletonMonoBehaviour<GameSceneManager>.Instance.CancelDozer();
+			GameSceneManager.Instance.CancelDozer();
 			break;
 		case EMode.undo:
-			ELDETEC.SingletonMonoBehaviour<GameSceneManager>.Instance.CancelUndo();
+			GameSceneManager.Instance.CancelUndo();
 			break;
 		}
 	}

@@ -98,7 +98,7 @@ public class LevelUpPromotionSceneManager : SingletonMonoBehaviour<LevelUpPromot
 
 					Image image = this.birthBuildingImage();
 					if (image != null) {
-						image.sprite = ELDETEC.SingletonMonoBehaviour<GameVariables>.Instance.GetBuildingData(buildingType, buildingLevel).sprite;
+						image.sprite = GameVariables.Instance.GetBuildingData(buildingType, buildingLevel).sprite;
 					}
 				}
 			}
@@ -109,7 +109,7 @@ public class LevelUpPromotionSceneManager : SingletonMonoBehaviour<LevelUpPromot
 	/// 人口に合わせて住人の人口を決める
 	/// </summary>
 	int calcNumResidents() {
-		return Mathf.Min(cMaxResidents, (int)(Mathf.Log10(ELDETEC.SingletonMonoBehaviour<CityResources>.Instance.Population) * 3.0f));
+		return Mathf.Min(cMaxResidents, (int)(Mathf.Log10(CityResources.Instance.Population) * 3.0f));
 	}
 
 	/// <summary>
@@ -167,16 +167,16 @@ public class LevelUpPromotionSceneManager : SingletonMonoBehaviour<LevelUpPromot
 		}
 
 		// 達成しましたテキストを表示する
-		this.achievedText.text = Singleton<TranslateManager>.Instance.GetText("5001");
+		this.achievedText.text = TranslateManager.Instance.GetText("5001");
 
 		// 次の目標作成支援では、次の目標モードが追加されたので、今回は表示しない
-		if (ELDETEC.SingletonMonoBehaviour<GameVariables>.Instance.IsIgnoreDeadline) {
+		if (GameVariables.Instance.IsIgnoreDeadline) {
 			this.nextTargetText.gameObject.SetActive(false);
 			this.nextTargetLabel.SetActive(false);
 		} else {
 			this.nextTargetText.gameObject.SetActive(true);
 			this.nextTargetLabel.SetActive(true);
-			this.nextTargetText.text = Singleton<TranslateManager>.Instance.GetText("5000");
+			this.nextTargetText.text = TranslateManager.Instance.GetText("5000");
 		}
 
 		// 街並を表示する

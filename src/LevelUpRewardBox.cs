@@ -37,13 +37,13 @@ public class LevelUpRewardBox : MonoBehaviour, IPointerClickHandler {
 		// 種類ごとにアイコンのスプライトを変えて、アイコンのオブジェクトを作る
 		EBlockType t = GameVariables.CityResToBlockType(this.rewardType);
 		Vector3 offset = this.transform.TransformVector(new Vector3(0, 200, 0));
-		ELDETEC.SingletonMonoBehaviour<CityResGenEffectManager>.Instance.BirthIconWithNumText(t, this.transform.position + offset, this.rewardAmount);
+		CityResGenEffectManager.Instance.BirthIconWithNumText(t, this.transform.position + offset, this.rewardAmount);
 
 		// バルーンを閉じる
-		ELDETEC.SingletonMonoBehaviour<LevelUpRewardSceneManager>.Instance.CloseBalloon();
+		LevelUpRewardSceneManager.Instance.CloseBalloon();
 
 		// プレイレポートに報酬を登録する
-		ELDETEC.SingletonMonoBehaviour<PlayRecordManager>.Instance.SetLevelReward(ELDETEC.SingletonMonoBehaviour<GameVariables>.Instance.CityLevel, this.rewardType, this.rewardAmount);
+		PlayRecordManager.Instance.SetLevelReward(GameVariables.Instance.CityLevel, this.rewardType, this.rewardAmount);
 
 		// 音を鳴らす
 		ELDETEC.SingletonMonoBehaviour<ELDETEC.SoundManager>.Instance.PlaySe("paka");
@@ -54,15 +54,15 @@ public class LevelUpRewardBox : MonoBehaviour, IPointerClickHandler {
 	}
 	/// <summary> 報酬加算処理 </summary>
 	protected void addReward() {
-		ELDETEC.SingletonMonoBehaviour<CityResources>.Instance.Add(this.rewardType, this.rewardAmount);
+		CityResources.Instance.Add(this.rewardType, this.rewardAmount);
 
 		// ここで、次に作るアイテムが見えるように、作る数を増やす
-		ELDETEC.SingletonMonoBehaviour<GameSceneManager>.Instance.AddItemRewards();
+		GameSceneManager.Instance.AddItemRewards();
 	}
 	/// <summary> シーンを抜ける処理 </summary>
 	protected void finishReward() {
 		// シーンを抜ける
-		ELDETEC.SingletonMonoBehaviour<LevelUpRewardSceneManager>.Instance.ExitScene();
+		LevelUpRewardSceneManager.Instance.ExitScene();
 		this.addReward();
 	}
 

@@ -49,7 +49,7 @@ public class LevelUpRewardSceneManager : SingletonMonoBehaviour<LevelUpRewardSce
 		Utils.Shuffle<ECityRes>(ref rewards);
 
 		for (int i = 0; i < this.boxes.Length; ++i) {
-			this.boxes[i].Set(rewards[i], ELDETEC.SingletonMonoBehaviour<GameVariables>.Instance.LevelUpRewardTable[level]);
+			this.boxes[i].Set(rewards[i], GameVariables.Instance.LevelUpRewardTable[level]);
 			this.boxes[i].Close();
 		}
 	}
@@ -75,7 +75,7 @@ public class LevelUpRewardSceneManager : SingletonMonoBehaviour<LevelUpRewardSce
 	[ContextMenu("EnterScene")]
 	public void EnterScene() {
 		this.sceneObj.gameObject.SetActive(true);
-		this.setRandom(Mathf.Max(0, ELDETEC.SingletonMonoBehaviour<GameVariables>.Instance.CityLevel - 1));
+		this.setRandom(Mathf.Max(0, GameVariables.Instance.CityLevel - 1));
 		this.sceneObj.SlideIn().OnComplete(() => {
 			this.balloon.Open();
 			this.secretary.StartLipSync();

@@ -20,8 +20,8 @@ public class LicenseSceneManager : SingletonMonoBehaviour<LicenseSceneManager> {
 	protected EScene prevScene;
 
 	public void SetMode(ELicenseMode m) {
-		this.title.text = Singleton<TranslateManager>.Instance.GetText(titleNames[(int)m]);
-		this.content.text = Singleton<TranslateManager>.Instance.GetText(contentNames[(int)m]);
+		this.title.text = TranslateManager.Instance.GetText(titleNames[(int)m]);
+		this.content.text = TranslateManager.Instance.GetText(contentNames[(int)m]);
 	}
 
 	protected void Start() {

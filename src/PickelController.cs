@@ -54,7 +54,7 @@ public class PickelController : MonoBehaviour {
 		this.gameObject.SetActive(false);
 
 		// 説明シーンを消す
-		ELDETEC.SingletonMonoBehaviour<ItemSceneManager>.Instance.ExitScene();
+		ItemSceneManager.Instance.ExitScene();
 
 		// コールバック処理
 		if (this.finishCallback != null) {
@@ -68,6 +68,6 @@ public class PickelController : MonoBehaviour {
 		this.disappearImpl();
 
 		// ゲームマネージャに閉塞判定の確認を依頼する
-		ELDETEC.SingletonMonoBehaviour<GameSceneManager>.Instance.RequestJudgeFinish();
+		GameSceneManager.Instance.RequestJudgeFinish();
 	}
 }

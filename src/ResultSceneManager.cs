@@ -101,7 +101,7 @@ public class ResultSceneManager : SingletonMonoBehaviour<ResultSceneManager>
         {
             rankText.text = GameVariables.Instance.GetRankName( population, GameVariables.Instance.Turn );
         }
-        dayText.text = Singleton<TranslateManager>.Instance.GetText( "3000" );
+        dayText.text = TranslateManager.Instance.GetText( "3000" );
 
         sceneObj.SlideIn();
         toDiamondObj.SlideOutImmediately();

@@ -25,7 +25,7 @@ public class SecretaryController : MonoBehaviour
 
 	private void Start() 
 	{
-		image.sprite = SingletonMonoBehaviour<GameVariables>.Instance.SecretarySprites[1];
+		image.sprite = GameVariables.Instance.SecretarySprites[1];
 	}
 
 	private void OnDisable() 
@@ -86,11 +86,11 @@ public class SecretaryController : MonoBehaviour
 			if (animIndex > 8) 
 			{
 				image_sprite_index = 1;
-				image.sprite = SingletonMonoBehaviour<GameVariables>.Instance.SecretarySprites[image_sprite_index];
+				image.sprite = GameVariables.Instance.SecretarySprites[image_sprite_index];
 				break;
 			}
 			
-			image.sprite = SingletonMonoBehaviour<GameVariables>.Instance.SecretarySprites[image_sprite_index];
+			image.sprite = GameVariables.Instance.SecretarySprites[image_sprite_index];
 			yield return new WaitForSeconds(0.08f);
 		}
 
@@ -120,11 +120,11 @@ public class SecretaryController : MonoBehaviour
 			if (animIndex > 5) 
 			{
 				image_sprite_index = 1;
-				image.sprite = SingletonMonoBehaviour<GameVariables>.Instance.SecretarySprites[image_sprite_index];
+				image.sprite = GameVariables.Instance.SecretarySprites[image_sprite_index];
 				break;
 			}
 			
-			image.sprite = SingletonMonoBehaviour<GameVariables>.Instance.SecretarySprites[image_sprite_index];
+			image.sprite = GameVariables.Instance.SecretarySprites[image_sprite_index];
 			yield return new WaitForSeconds(0.08f);
 		}
 		

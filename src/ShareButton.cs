@@ -33,7 +33,7 @@ public class ShareButton : MonoBehaviour
 	
 	public void ClickCallback()
 	{
-		SingletonMonoBehaviour<SoundManager>.Instance.PlaySe("click");
+		SoundManager.Instance.PlaySe("click");
 		if (isCapturing) return;
 		isCapturing = true;
 		StartCoroutine(captureAndShare());
@@ -44,7 +44,7 @@ public class ShareButton : MonoBehaviour
 		// The old file is removed first so the File.Exists poll below waits for the new capture
 		// and not a stale one.
 		deleteSS();
-		SingletonMonoBehaviour<AdListener>.Instance.HideBanner();
+		AdListener.Instance.HideBanner();
 		
 		for(int i = 0; i < hidingObj.Length; ++i)
 		{
@@ -74,9 +74,9 @@ public class ShareButton : MonoBehaviour
 		yield return new WaitForEndOfFrame();
 
 		share(); 
-		if (!SingletonMonoBehaviour<GameVariables>.Instance.IsPurchasedNoAdsAndTwice) 
+		if (!GameVariables.Instance.IsPurchasedNoAdsAndTwice) 
 		{
-			SingletonMonoBehaviour<AdListener>.Instance.ShowBanner();
+			AdListener.Instance.ShowBanner();
 		}
 		
 		for(int i = 0; i < hidingObj.Length; ++i)
@@ -105,11 +105,11 @@ public class ShareButton : MonoBehaviour
 		// building was used.
 		if(Application.systemLanguage == SystemLanguage.Japanese)
 		{
-			share_message = "【エコノミシティ】で、" + SingletonMonoBehaviour<CityResources>.Instance.Population.ToString() +"人都市を作ったよ。\n";
-			if(SingletonMonoBehaviour<CityResources>.Instance.IsOverGoalPopulation())
+			share_message = "【エコノミシティ】で、" + CityResources.Instance.Population.ToString() +"人都市を作ったよ。\n";
+			if(CityResources.Instance.IsOverGoalPopulation())
 			{
-				share_message += SingletonMonoBehaviour<GameVariables>.Instance.Over100000Day.ToString() +"日目で10万人を突破したよ。\n";
-                if (!SingletonMonoBehaviour<GameVariables>.Instance.IsUseEnhancedBuilding())
+				share_message += GameVariables.Instance.Over100000Day.ToString() +"日目で10万人を突破したよ。\n";
+                if (!GameVariables.Instance.IsUseEnhancedBuilding())
                 {
                     share_message += "★★しかも建物の増強無しだよ★★\n";
 				}
@@ -117,11 +117,11 @@ public class ShareButton : MonoBehaviour
 		}
 		else
 		{
-			share_message = "【Economicity】I got " + SingletonMonoBehaviour<CityResources>.Instance.Population.ToString() +" people city!\n";
-			if(SingletonMonoBehaviour<CityResources>.Instance.IsOverGoalPopulation())
+			share_message = "【Economicity】I got " + CityResources.Instance.Population.ToString() +" people city!\n";
+			if(CityResources.Instance.IsOverGoalPopulation())
 			{
-				share_message += "【Economicity】I reached 100,000 people on day " + SingletonMonoBehaviour<GameVariables>.Instance.Over100000Day.ToString() +"\n";
-                if (!SingletonMonoBehaviour<GameVariables>.Instance.IsUseEnhancedBuilding())
+				share_message += "【Economicity】I reached 100,000 people on day " + GameVariables.Instance.Over100000Day.ToString() +"\n";
+                if (!GameVariables.Instance.IsUseEnhancedBuilding())
                 {
                     share_message += "And no reinfored buildings!! \n";
                 }

@@ -37,7 +37,7 @@ public class SlotController : MonoBehaviour
 	{
 		gameObject.SetActive(true);
 		animator.Play();
-		SingletonMonoBehaviour<SoundManager>.Instance.PlaySe("placementAppear");
+		SoundManager.Instance.PlaySe("placementAppear");
 	}
 
 	void Awake()
@@ -50,7 +50,7 @@ public class SlotController : MonoBehaviour
 	{
 		if (!isOver) 
 		{
-			SingletonMonoBehaviour<SoundManager>.Instance.PlaySe("drag_ka");
+			SoundManager.Instance.PlaySe("drag_ka");
 		}
 		image.color = Colors.slot[2];
 		isOver = true;

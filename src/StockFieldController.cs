@@ -149,7 +149,7 @@ public class StockFieldController : MonoBehaviour, IDropHandler
 		{
 			// On entering idle the field asks the scene manager to judge whether play has
 			// finished, and lets touches through again.
-			SingletonMonoBehaviour<GameSceneManager>.Instance.RequestJudgeFinish();
+			GameSceneManager.Instance.RequestJudgeFinish();
 			touchBlocker.SetActive(false);
 		}
 	}
@@ -187,7 +187,7 @@ public class StockFieldController : MonoBehaviour, IDropHandler
 			else 
 			{
 				// State is saved only once the row is full and every block has reached its slot.
-				SingletonMonoBehaviour<GameSceneManager>.Instance.SaveCurrentState();
+				GameSceneManager.Instance.SaveCurrentState();
 				CalcPurchasableState();
 				changeState( EState.idle );
 			}
@@ -222,7 +222,7 @@ public class StockFieldController : MonoBehaviour, IDropHandler
 		
 		for (int i = 0; i < 3; ++i)
 		{
-			SingletonMonoBehaviour<CityResources>.Instance.SetEnableBlink((ECityRes)i, !is_purchasables[i]);
+			CityResources.Instance.SetEnableBlink((ECityRes)i, !is_purchasables[i]);
 		}
 	}
 

@@ -62,15 +62,15 @@ public class StoreProductController : MonoBehaviour
 			message_key = "1002";
 		}
 
-		Singleton<TagProcessor>.Instance.SetProductLevel(d.level);
+		TagProcessor.Instance.SetProductLevel(d.level);
 		// The rate is scaled by 100, so 0.05 is passed as 5.
-		Singleton<TagProcessor>.Instance.SetProductRate(d.genRate * 100);
-		Singleton<TagProcessor>.Instance.SetProductNumGen(d.genDiamond);
-		Singleton<TagProcessor>.Instance.SetProductScale(d.resultScale);
-        Singleton<TagProcessor>.Instance.SetProductType(d.blockType);
-        explanation.text = Singleton<TranslateManager>.Instance.GetText(message_key);
+		TagProcessor.Instance.SetProductRate(d.genRate * 100);
+		TagProcessor.Instance.SetProductNumGen(d.genDiamond);
+		TagProcessor.Instance.SetProductScale(d.resultScale);
+        TagProcessor.Instance.SetProductType(d.blockType);
+        explanation.text = TranslateManager.Instance.GetText(message_key);
 
-		if (SingletonMonoBehaviour<GameVariables>.Instance.IsBuildingOpen(productId))
+		if (GameVariables.Instance.IsBuildingOpen(productId))
 		{
 			image.color = Colors.openClose[0];
 		}
@@ -110,7 +110,7 @@ public class StoreProductController : MonoBehaviour
 
 	private bool hasPurchased()
 	{
-		return SingletonMonoBehaviour<GameVariables>.Instance.IsBuildingOpen(productId);
+		return GameVariables.Instance.IsBuildingOpen(productId);
 	}
 
 	public void GoToPurchaseDialog()
@@ -118,21 +118,21 @@ public class StoreProductController : MonoBehaviour
 		// The scene switches to the dialog first. When the player can afford the product, the
 		// dialog offers purchase or notPurchased; otherwise it shows only a message with no
 		// callbacks.
-		SingletonMonoBehaviour<SystemManager>.Instance.ChangeScene(EScene.storeItemDialog);
+		SystemManager.Instance.ChangeScene(EScene.storeItemDialog);
 		if (price <= GameVariables.Instance.NumDiamond) 
 		{
-            SingletonMonoBehaviour<CommonDialogManagerEx>.Instance.SetDialog(
-                                                      Singleton<TranslateManager>.Instance.GetText("2150"),
+            CommonDialogManagerEx.Instance.SetDialog(
+                                                      TranslateManager.Instance.GetText("2150"),
                                                       () => this.purchase(),
                                                       () => this.notPurchased() );
         }
         else
         {
-            SingletonMonoBehaviour<CommonDialogManagerEx>.Instance.SetDialog(
-                                                      Singleton<TranslateManager>.Instance.GetText("2151"),
+            CommonDialogManagerEx.Instance.SetDialog(
+                                                      TranslateManager.Instance.GetText("2151"),
                                                       null, null);
         }
-		SingletonMonoBehaviour<CommonDialogManagerEx>.Instance.EnterDialog();
+		CommonDialogManagerEx.Instance.EnterDialog();
 	}
 
 	private void updateBuildingImages()
@@ -161,15 +161,15 @@ public class StoreProductController : MonoBehaviour
 		useThisBuilding();
 		// Both the game's buildings and every store entry are refreshed, so other toggles for the
 		// same type and level update too.
-		SingletonMonoBehaviour<GameSceneManager>.Instance.InvalidateBuildings();
-		SingletonMonoBehaviour<StoreSceneManager>.Instance.InvalidateAllProducts();
+		GameSceneManager.Instance.InvalidateBuildings();
+		StoreSceneManager.Instance.InvalidateAllProducts();
 	}
 
 	public void DisableBuilding()
 	{
 		useDefaultBuilding();
-		SingletonMonoBehaviour<GameSceneManager>.Instance.InvalidateBuildings();
-		SingletonMonoBehaviour<StoreSceneManager>.Instance.InvalidateAllProducts();
+		GameSceneManager.Instance.InvalidateBuildings();
+		StoreSceneManager.Instance.InvalidateAllProducts();
 	}
 
 	protected void useThisBuilding()
@@ -189,22 +189,22 @@ public class StoreProductController : MonoBehaviour
 	protected void purchase()
 	{
 		Debug.Log("Purchase !");
-		SingletonMonoBehaviour<GameVariables>.Instance.SetBuildingOpen(productId, true);
+		GameVariables.Instance.SetBuildingOpen(productId, true);
 		// The price is subtracted as a negative amount; affordability was checked when the dialog
 		// opened.
-		SingletonMonoBehaviour<GameVariables>.Instance.AddNumDiamond(-price);
-		SingletonMonoBehaviour<StoreSceneManager>.Instance.UpdateNumDiamondOnStore();
+		GameVariables.Instance.AddNumDiamond(-price);
+		StoreSceneManager.Instance.UpdateNumDiamondOnStore();
 		toggleButton.GoToOn();
 		this.useThisBuilding();
-		SingletonMonoBehaviour<GameSceneManager>.Instance.InvalidateBuildings();
-		SingletonMonoBehaviour<StoreSceneManager>.Instance.InvalidateAllProducts();
-		SingletonMonoBehaviour<SystemManager>.Instance.ChangeScene(EScene.store);
+		GameSceneManager.Instance.InvalidateBuildings();
+		StoreSceneManager.Instance.InvalidateAllProducts();
+		SystemManager.Instance.ChangeScene(EScene.store);
 	}
 
 	protected void notPurchased()
 	{
 		// Declining also returns to the store scene, with nothing changed.
-		SingletonMonoBehaviour<SystemManager>.Instance.ChangeScene(EScene.store);
+		SystemManager.Instance.ChangeScene(EScene.store);
 	}
 	
 }

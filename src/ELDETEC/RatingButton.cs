@@ -14,9 +14,9 @@ namespace ELDETEC
 		//! クリックされたタイミングで呼ばれます
 		public void ClickCallback()
 		{
-			if (clickSeName != null && SingletonMonoBehaviour<SoundManager>.Instance)
+			if (clickSeName != null && SoundManager.Instance)
 			{
-				SingletonMonoBehaviour<SoundManager>.Instance.PlaySe(clickSeName);
+				SoundManager.Instance.PlaySe(clickSeName);
 			}
 
 			Application.OpenURL("market://details?id=" + Config.androidAppId);
