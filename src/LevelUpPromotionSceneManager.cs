@@ -118,10 +118,10 @@ public class LevelUpPromotionSceneManager : SingletonMonoBehaviour<LevelUpPromot
 	void loadResidents() {
 		this.residents = new ResidentController[cMaxResidents];
 		for (int i = 0; i < cMaxResidents; ++i) {
-			GameObject obj = (GameObject)Object.Instantiate(this.residentPrehab);
-			obj.transform.SetParent(this.residentRoot);
-			obj.transform.localScale = Vector3.one;
-			this.residents[i] = obj.GetComponent<ResidentController>();
+			GameObject residentObj = Object.Instantiate(this.residentPrehab);
+			residentObj.transform.SetParent(this.residentRoot);
+			residentObj.transform.localScale = Vector3.one;
+			this.residents[i] = residentObj.GetComponent<ResidentController>();
 			this.residents[i].gameObject.SetActive(false);
 		}
 	}
