@@ -35,7 +35,7 @@ public class CityResources : SingletonMonoBehaviour<CityResources>
     public const int cGoalPopulation = 100000;
     protected float populationBarLength = 0;
 
-    protected bool[]  isBlink = new bool[3];
+    protected bool[]  isBlink = new bool[(int)ECityRes.num];
     protected bool isInvalidated = false;
 
     public int Population
@@ -50,8 +50,8 @@ public class CityResources : SingletonMonoBehaviour<CityResources>
         }
     }
 
-    protected int[] amounts = new int[3];
-    protected int[] addAmounts = new int[3];
+    protected int[] amounts = new int[(int)ECityRes.num];
+    protected int[] addAmounts = new int[(int)ECityRes.num];
 
     public int Coin
     {
@@ -116,7 +116,7 @@ public class CityResources : SingletonMonoBehaviour<CityResources>
         is_invalidated |= isInvalidated;
 
         // 資材の更新
-        for (int i = 0; i < 3; i++)
+        for (int i = 0; i < (int)ECityRes.num; i++)
         {
             if (addAmounts[i] != 0)
             {
@@ -159,7 +159,7 @@ public class CityResources : SingletonMonoBehaviour<CityResources>
         Wood = GameVariables.Instance.FirstResAmount;
         Screw = GameVariables.Instance.FirstResAmount;
 
-        for (int i = 0; i < 3; i++)
+        for (int i = 0; i < (int)ECityRes.num; i++)
         {
             addAmounts[i] = 0;
             isBlink[i] = false;
@@ -199,7 +199,7 @@ public class CityResources : SingletonMonoBehaviour<CityResources>
     {
         populationTextEffect.SetNumber(population);
 
-        for(int i=0; i<3; i++)
+        for(int i=0; i<(int)ECityRes.num; i++)
         {
             amountTexts[i].SetNumber(amounts[i]);
         }
@@ -280,7 +280,7 @@ public class CityResources : SingletonMonoBehaviour<CityResources>
         var p = Mathf.Cos(Time.time * Mathf.PI);
         var color = Color.Lerp(Color.white, Color.red, p);
 
-        for (int i = 0; i < 3; i++)
+        for (int i = 0; i < (int)ECityRes.num; i++)
         {
             if(isBlink[i])
             {
