@@ -110,8 +110,6 @@ public class CityResources : SingletonMonoBehaviour<CityResources>
 
     protected void Update()
     {
-        var icon_names = new string[] { "金", "木", "鉄" };
-
         var is_invalidated = false;
         is_invalidated |= isInvalidated;
 
@@ -121,7 +119,6 @@ public class CityResources : SingletonMonoBehaviour<CityResources>
             if (addAmounts[i] != 0)
             {
                 amounts[i] += addAmounts[i];
-                var add = addAmounts[i];
                 amountTexts[i].SlideToNumber(amounts[i]);
                 amountTexts[i].IsEnableSe = addAmounts[i] > 0;
                 addAmounts[i] = 0;
@@ -135,7 +132,6 @@ public class CityResources : SingletonMonoBehaviour<CityResources>
         {
             population += addPopulation;
 
-            var add = addPopulation;
             populationTextEffect.SlideToNumber(population);
             populationTextEffect.IsEnableSe = addPopulation > 0;
 
