@@ -60,7 +60,7 @@ public class SystemManager : SingletonMonoBehaviour<SystemManager> {
         // Ask for a review when the play count leaves remainder 4 modulo 5 (counts 4, 9, 14, …) or
         // the city has reached 100000 people.
         AskReviewSceneManager.Instance.IsAskReviewCondition = () => {
-            return ((PlayerPrefs.GetInt (PrefKeys.playCount, 0) % 5 == 4) || (CityResources.Instance.Population >= 100000));
+            return ((PlayerPrefs.GetInt (PrefKeys.playCount, 0) % 5 == 4) || (CityResources.Instance.Population >= CityResources.cGoalPopulation));
         };
     }
 
