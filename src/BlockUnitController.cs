@@ -407,10 +407,10 @@ public class BlockUnitController:
 			calc_exp += l.Experience;
 		}
 
-		var exp = GameVariables.Instance.LinkBonusTable[l_merged.Count];
-		calc_exp = (int)(calc_exp * exp);
+		var bonus = GameVariables.Instance.LinkBonusTable[l_merged.Count];
+		calc_exp = (int)(calc_exp * bonus);
 
-		Debug.Log("merged_exp : " + calc_exp + "," + exp);
+		Debug.Log("merged_exp : " + calc_exp + "," + bonus);
 
 		return calc_exp;	
 	}
@@ -711,24 +711,24 @@ public class BlockUnitController:
 		if(top != null){
 			var elfb = checkLinkTop(top);
 			float left_pos = 0.0f;
-			float right = 192.0f;
+			float length = 192.0f;
 			switch(elfb){
 			case ELinkForBoarder.both:
-				right = 256.0f;
+				length = 256.0f;
 				break;
 			case ELinkForBoarder.left:
 				left_pos -= 16.0f;
-				right = 224.0f;
+				length = 224.0f;
 				break;
 			case ELinkForBoarder.right:
 				left_pos += 16.0f;
-				right = 224.0f;
+				length = 224.0f;
 				break;
 			}
 
 			var sizeDelta = topBoarderRectTransform.sizeDelta;
 			var pos       = topBoarderRectTransform.localPosition;
-			sizeDelta.x = right;
+			sizeDelta.x = length;
 			pos.x = left_pos;
 			topBoarderRectTransform.sizeDelta      = sizeDelta;
 			topBoarderRectTransform.localPosition = pos;
@@ -737,24 +737,24 @@ public class BlockUnitController:
 		if(left != null){
 			var elfb = checkLinkLeft(left);
 			float top_pos = 28.0f;
-			float right = 192.0f;
+			float length = 192.0f;
 			switch(elfb){
 			case ELinkForBoarder.both:
-				right = 256.0f;
+				length = 256.0f;
 				break;
 			case ELinkForBoarder.top:
 				top_pos += 16.0f;
-				right = 224.0f;
+				length = 224.0f;
 				break;
 			case ELinkForBoarder.bottom:
 				top_pos -= 16.0f;
-				right = 224.0f;
+				length = 224.0f;
 				break;
 			}
 
 			var sizeDelta = leftBoarderRectTransform.sizeDelta;
 			var pos       = leftBoarderRectTransform.localPosition;
-			sizeDelta.y = right;
+			sizeDelta.y = length;
 			pos.y = top_pos;
 			leftBoarderRectTransform.sizeDelta      = sizeDelta;
 			leftBoarderRectTransform.localPosition = pos;
@@ -1101,8 +1101,7 @@ public class BlockUnitController:
 			//! 色の差
 			float color_cof = 1.2f;
 
-			var c = Color.Lerp(origin_color, origin_color * color_cof, value);
-			image.color = c;
+			image.color = Color.Lerp(origin_color, origin_color * color_cof, value);
 		}else{
 			image.color = origin_color;
 		}
