@@ -446,7 +446,7 @@ public class BlockUnitController:
 
 			//収入反映
 			CityResources.Instance.SetNextPopulation(incomes.popuration);
-			for(int i=0;i<3;++i){
+			for(int i=0;i<(int)ECityRes.num;++i){
 				CityResources.Instance.SetNextRes((ECityRes)i, incomes.cityRes[i]);
 			}
 		}
@@ -606,7 +606,7 @@ public class BlockUnitController:
 	*/
 	public bool IsMergable()
 	{
-		return GetLinkCount() >= 2 && !IsMaxLevel();
+		return GetLinkCount() >= cMergeThreshold && !IsMaxLevel();
 	}
 
 	///! @brief 最大レベルか返す
