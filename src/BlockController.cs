@@ -224,8 +224,7 @@ public class BlockController : MonoBehaviour,
 			changeState (EState.idle);
 		} else {
 			float angle = Mathf.Lerp (0.0f, -90.0f, moment);
-			Quaternion q = Quaternion.Euler (0, 0, angle);
-			blockRotateTransform.localRotation = q;
+			blockRotateTransform.localRotation = Quaternion.Euler (0, 0, angle);
 
 
 		}
@@ -356,7 +355,7 @@ public class BlockController : MonoBehaviour,
 
 	protected void create (BlockUnitController ctrl)
 	{
-		GameObject obj = new GameObject ();
+		GameObject centerOffsetObj = new GameObject ();
 		GameObject blockRotateObj = new GameObject ();
 
 		blockRotateTransform = blockRotateObj.transform;
@@ -364,12 +363,12 @@ public class BlockController : MonoBehaviour,
 		blockRotateTransform.localPosition = Vector3.zero;
 		blockRotateTransform.localScale = Vector3.one;
 
-		centerOffsetTransform = obj.transform;
+		centerOffsetTransform = centerOffsetObj.transform;
 		centerOffsetTransform.SetParent (blockRotateTransform);
 		centerOffsetTransform.localPosition = Vector3.zero;
 		centerOffsetTransform.localScale = Vector3.one;
 
-		blocksCanvasGroup = obj.AddComponent<CanvasGroup> ();
+		blocksCanvasGroup = centerOffsetObj.AddComponent<CanvasGroup> ();
 
 		units.Add (ctrl);
 		ctrl.SetBlockController (this);
@@ -385,7 +384,7 @@ public class BlockController : MonoBehaviour,
 
 	protected void create ()
 	{
-		GameObject obj = new GameObject ();
+		GameObject centerOffsetObj = new GameObject ();
 		GameObject blockRotateObj = new GameObject ();
 
 		blockRotateTransform = blockRotateObj.transform;
@@ -393,12 +392,12 @@ public class BlockController : MonoBehaviour,
 		blockRotateTransform.localPosition = Vector3.zero;
 		blockRotateTransform.localScale = Vector3.one;
 
-		centerOffsetTransform = obj.transform;
+		centerOffsetTransform = centerOffsetObj.transform;
 		centerOffsetTransform.SetParent (blockRotateTransform);
 		centerOffsetTransform.localPosition = Vector3.zero;
 		centerOffsetTransform.localScale = Vector3.one;
 
-		blocksCanvasGroup = obj.AddComponent<CanvasGroup> ();
+		blocksCanvasGroup = centerOffsetObj.AddComponent<CanvasGroup> ();
 
 		int unit_index = 0;
 		for (int y = 0; y < BlockStructure.size; y++) {
@@ -872,12 +871,12 @@ public class BlockController : MonoBehaviour,
 	}
 	public int[][] CalcSlotIndex (GameFieldController field)
 	{
-		int[][] array = new int[units.Count][];
+		int[][] slot_indexes = new int[units.Count][];
 		for (int i = 0; i < units.Count; i++) {
 			BlockUnitController unit = units [i];
-			array [i] = unit.CalcSlotIndex (field);
+			slot_indexes [i] = unit.CalcSlotIndex (field);
 		}
-		return array;
+		return slot_indexes;
 	}
 	public override string ToString ()
 	{
