@@ -29,7 +29,7 @@ public class CityResGenEffectManager : ELDETEC.SingletonMonoBehaviour<CityResGen
 		// Instantiate TextEffect.
 		pooledTextEffect	= new List<CityResGenEffect>();
 		for (int i=0; i<cNumEffect; ++i) {
-			GameObject obj	= Instantiate(textEffectPrehab) as GameObject;
+			GameObject obj	= Instantiate(textEffectPrehab);
 			obj.transform.SetParent(this.transform);
 			obj.SetActive(false);
 			pooledTextEffect.Add(obj.GetComponent<CityResGenEffect>());
@@ -38,7 +38,7 @@ public class CityResGenEffectManager : ELDETEC.SingletonMonoBehaviour<CityResGen
 		// Instantiate IconEffect.
 		pooledIconEffect	= new List<CityResGenIconEffect>();
 		for (int i=0; i<cNumIconEffect; ++i) {
-			GameObject obj	= Instantiate(iconEffectPrehab) as GameObject;
+			GameObject obj	= Instantiate(iconEffectPrehab);
 			obj.transform.SetParent(this.transform);
 			obj.SetActive(false);
 			pooledIconEffect.Add(obj.GetComponent<CityResGenIconEffect>());
@@ -131,7 +131,7 @@ public class CityResGenEffectManager : ELDETEC.SingletonMonoBehaviour<CityResGen
 				return pooledTextEffect[i];
 			}
         }
-		GameObject obj	= Instantiate(textEffectPrehab, this.transform) as GameObject;
+		GameObject obj	= Instantiate(textEffectPrehab, this.transform);
 		obj.SetActive(true);
 		pooledTextEffect.Add(obj.GetComponent<CityResGenEffect>());
 		return pooledTextEffect[pooledTextEffect.Count-1];
@@ -144,7 +144,7 @@ public class CityResGenEffectManager : ELDETEC.SingletonMonoBehaviour<CityResGen
 				return pooledIconEffect[i];
 			}
         }
-		GameObject obj	= Instantiate(iconEffectPrehab, this.transform) as GameObject;
+		GameObject obj	= Instantiate(iconEffectPrehab, this.transform);
 		obj.SetActive(true);
 		pooledIconEffect.Add(obj.GetComponent<CityResGenIconEffect>());
 		return pooledIconEffect[pooledIconEffect.Count-1];

@@ -79,7 +79,7 @@ public class StoreSceneManager : SingletonMonoBehaviour<StoreSceneManager> {
                 var index = productIds [i];
                 var data = BuildingData.Datas [index];
 
-                var storeProductCtrl = ((GameObject)Instantiate (storeProductPrehab, productsRoot)).GetComponent<StoreProductController> ();
+                var storeProductCtrl = Instantiate (storeProductPrehab, productsRoot).GetComponent<StoreProductController> ();
                 storeProductCtrl.Init (data);
 
                 productCtrls [i] = storeProductCtrl;
