@@ -34,7 +34,7 @@ public class DictionarySceneManager : SingletonMonoBehaviour<DictionarySceneMana
         sceneObj.Init();
 
         int itemNumInLine = (int)Mathf.Floor(contentTransform.sizeDelta.x / gridLayoutGroup.cellSize.x);
-        int buildingsNum = (int)Mathf.Ceil((float)BuildingData.Datas.Length / (float)itemNumInLine);
+        int buildingsNum = (int)Mathf.Ceil((float)BuildingData.Datas.Length / itemNumInLine);
 
         float height = gridLayoutGroup.cellSize.y * buildingsNum;
 

@@ -70,7 +70,7 @@ public class StoreSceneManager : SingletonMonoBehaviour<StoreSceneManager> {
         if (!isLoaded) {
             var tHeight = productsRoot.sizeDelta;
             // Height grows with the product count: 36 ids give 500 + 800 × 12 = 10100.
-            tHeight.y = 500f + 800f * ((float)productIds.Length / 3f);
+            tHeight.y = 500f + 800f * (productIds.Length / 3f);
             productsRoot.sizeDelta = tHeight;
             scrollViewContentsRoot.sizeDelta = tHeight;
 
