@@ -57,7 +57,6 @@ public class DictionarySceneManager : SingletonMonoBehaviour<DictionarySceneMana
 
             for (int i = 0; i < BuildingData.Datas.Length; i++)
             {
-                var data = BuildingData.Datas[i];
                 var itemObj = Instantiate(dictionaryItemPrehab, itemsRoot);
                 var itemCtrl = itemObj.GetComponent<DictionaryItemController>();
 
