@@ -159,7 +159,7 @@ public class AdShipController : MonoBehaviour, IPointerClickHandler
 
 		if( Time.time - this.previousTime > this.duration && this.IsEnableAds )
 		{
-			if( SingletonMonoBehaviour<ELDETEC.AdListener>.Instance.IsLoadedRewardBasedVideo() )
+			if( ELDETEC.AdListener.Instance.IsLoadedRewardBasedVideo() )
 			{
 				this.changeState(EState.cruise);
 			}

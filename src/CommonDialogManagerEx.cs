@@ -18,7 +18,7 @@ public class CommonDialogManagerEx : SingletonMonoBehaviour<CommonDialogManagerE
 
     public void SetDialog(string message, Action yes_button_action, Action no_button_action)
     {
-        ELDETEC.SingletonMonoBehaviour<ELDETEC.CommonDialogManager>.Instance.SetDialog(message, yes_button_action, no_button_action);
+        ELDETEC.CommonDialogManager.Instance.SetDialog(message, yes_button_action, no_button_action);
     }
 
     public void EnterLoadingDialog()
@@ -28,7 +28,7 @@ public class CommonDialogManagerEx : SingletonMonoBehaviour<CommonDialogManagerE
         loadingObj.SetActive(true);
         xButton.SetActive(false);
 
-        ELDETEC.SingletonMonoBehaviour<ELDETEC.CommonDialogManager>.Instance.EnterDialog();
+        ELDETEC.CommonDialogManager.Instance.EnterDialog();
     }
 
 
@@ -38,7 +38,7 @@ public class CommonDialogManagerEx : SingletonMonoBehaviour<CommonDialogManagerE
         noButton.SetActive(false);
         loadingObj.SetActive(false);
         xButton.SetActive(true);
-        ELDETEC.SingletonMonoBehaviour<ELDETEC.CommonDialogManager>.Instance.EnterDialog();
+        ELDETEC.CommonDialogManager.Instance.EnterDialog();
     }
 
     public void EnterDialog()
@@ -47,21 +47,21 @@ public class CommonDialogManagerEx : SingletonMonoBehaviour<CommonDialogManagerE
         noButton.SetActive(true);
         loadingObj.SetActive(false);
         xButton.SetActive(false);
-        ELDETEC.SingletonMonoBehaviour<ELDETEC.CommonDialogManager>.Instance.EnterDialog();
+        ELDETEC.CommonDialogManager.Instance.EnterDialog();
     }
 
     public void ExitDialog()
     {
-        ELDETEC.SingletonMonoBehaviour<ELDETEC.CommonDialogManager>.Instance.ExitDialog();
+        ELDETEC.CommonDialogManager.Instance.ExitDialog();
     }
 
     public void YesButtonCallback()
     {
-        ELDETEC.SingletonMonoBehaviour<ELDETEC.CommonDialogManager>.Instance.YesButtonCallback();
+        ELDETEC.CommonDialogManager.Instance.YesButtonCallback();
     }
 
     public void NoButtonCallback()
     {
-        ELDETEC.SingletonMonoBehaviour<ELDETEC.CommonDialogManager>.Instance.NoButtonCallback();
+        ELDETEC.CommonDialogManager.Instance.NoButtonCallback();
     }
 }

@@ -38,7 +38,7 @@ public class ContinueSceneManager : ELDETEC.SingletonMonoBehaviour<ContinueScene
 
         if(isRequestBgmRestart)
         {
-            ELDETEC.SingletonMonoBehaviour<ELDETEC.SoundManager>.Instance.StopBgm();
+            ELDETEC.SoundManager.Instance.StopBgm();
             SystemManager.Instance.PlayGameBgm();
             isRequestBgmRestart = false;
         }
@@ -46,13 +46,13 @@ public class ContinueSceneManager : ELDETEC.SingletonMonoBehaviour<ContinueScene
 
     private void prepareAds()
     {
-        ELDETEC.SingletonMonoBehaviour<ELDETEC.SoundManager>.Instance.StopFadeIntroLoopBgm(1.0f);
+        ELDETEC.SoundManager.Instance.StopFadeIntroLoopBgm(1.0f);
         bool has_seen_video = false;
-        ELDETEC.SingletonMonoBehaviour<ELDETEC.AdListener>.Instance.userCallbackOnReward = () =>
+        ELDETEC.AdListener.Instance.userCallbackOnReward = () =>
         {
             has_seen_video = true;
         };
-        ELDETEC.SingletonMonoBehaviour<ELDETEC.AdListener>.Instance.userCallbackOnRewardClose = () =>
+        ELDETEC.AdListener.Instance.userCallbackOnRewardClose = () =>
         {
             isRequestBgmRestart = true;
             if (has_seen_video)
@@ -66,7 +66,7 @@ public class ContinueSceneManager : ELDETEC.SingletonMonoBehaviour<ContinueScene
     {
         prepareAds();
 
-        ELDETEC.SingletonMonoBehaviour<ELDETEC.AdListener>.Instance.ShowRewardBasedVideo();
+        ELDETEC.AdListener.Instance.ShowRewardBasedVideo();
     }
 
     private void addRewards()
@@ -101,11 +101,11 @@ public class ContinueSceneManager : ELDETEC.SingletonMonoBehaviour<ContinueScene
 
         if (mode == EMode.overTurn)
         {
-            messageText.text = ELDETEC.Singleton<ELDETEC.TranslateManager>.Instance.GetText("5100");
+            messageText.text = ELDETEC.TranslateManager.Instance.GetText("5100");
         }
         else
         {
-            messageText.text = ELDETEC.Singleton<ELDETEC.TranslateManager>.Instance.GetText("5101");
+            messageText.text = ELDETEC.TranslateManager.Instance.GetText("5101");
         }
     }
 

@@ -26,7 +26,7 @@ public class CraneController : MonoBehaviour {
 		this.ResetPosition();
 		this.gameObject.SetActive(true);
 
-		ELDETEC.SingletonMonoBehaviour<ELDETEC.SoundManager>.Instance.PlaySe("craneAppear");
+		ELDETEC.SoundManager.Instance.PlaySe("craneAppear");
 	}
 
 	/// <summary> 建物をつり上げる </summary>

@@ -49,7 +49,7 @@ public class DictionarySceneManager : SingletonMonoBehaviour<DictionarySceneMana
         SystemManager.Instance.ChangeScene(EScene.dictionary);
 
         sceneObj.gameObject.SetActive(true);
-        ELDETEC.SingletonMonoBehaviour<ELDETEC.SoundManager>.Instance.PlaySe("click");
+        ELDETEC.SoundManager.Instance.PlaySe("click");
 
         if (!isLoaded)
         {
@@ -76,7 +76,7 @@ public class DictionarySceneManager : SingletonMonoBehaviour<DictionarySceneMana
     public void ExitScene()
     {
         SystemManager.Instance.ChangeScene(EScene.menu);
-        ELDETEC.SingletonMonoBehaviour<ELDETEC.SoundManager>.Instance.PlaySe("rotate");
+        ELDETEC.SoundManager.Instance.PlaySe("rotate");
         sceneObj.SlideOut().OnComplete(() =>
         {
             sceneObj.gameObject.SetActive(false);

@@ -132,7 +132,7 @@ public class IntroductionSceneManager : ELDETEC.SingletonMonoBehaviour<Introduct
 
 			// タッチしたら、最後のページかで処理を決める
 			if (this.isTouched()) {
-				ELDETEC.SingletonMonoBehaviour<ELDETEC.SoundManager>.Instance.PlaySe("click");
+				ELDETEC.SoundManager.Instance.PlaySe("click");
 
 				this.pleaseTapObj.SetActive(false);
 				this.stateTimer = 0;

@@ -139,7 +139,7 @@ public class ItemButtonController : MonoBehaviour {
 	//--------------------------------------------------
 	/// <summary> ボタンがクリックされた時のコールバック </summary>
 	public void OnClick() {
-		ELDETEC.SingletonMonoBehaviour<ELDETEC.SoundManager>.Instance.PlaySe("click");
+		ELDETEC.SoundManager.Instance.PlaySe("click");
 
 		PlayRecordManager.Instance.PushItemCount(this.itemType, GameVariables.Instance.Turn);
 

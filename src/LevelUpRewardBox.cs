@@ -46,8 +46,8 @@ public class LevelUpRewardBox : MonoBehaviour, IPointerClickHandler {
 		PlayRecordManager.Instance.SetLevelReward(GameVariables.Instance.CityLevel, this.rewardType, this.rewardAmount);
 
 		// 音を鳴らす
-		ELDETEC.SingletonMonoBehaviour<ELDETEC.SoundManager>.Instance.PlaySe("paka");
-		ELDETEC.SingletonMonoBehaviour<ELDETEC.SoundManager>.Instance.PlaySe("presentGet");
+		ELDETEC.SoundManager.Instance.PlaySe("paka");
+		ELDETEC.SoundManager.Instance.PlaySe("presentGet");
 
 		// 終了処理の登録
 		this.Invoke("finishReward", 1.0f);

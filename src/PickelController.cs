@@ -27,7 +27,7 @@ public class PickelController : MonoBehaviour {
 		// コールバックをなしで初期化する
 		this.finishCallback = null;
 
-		ELDETEC.SingletonMonoBehaviour<ELDETEC.SoundManager>.Instance.PlaySe("craneAppear");
+		ELDETEC.SoundManager.Instance.PlaySe("craneAppear");
 	}
 
 	/// <summary>
@@ -36,7 +36,7 @@ public class PickelController : MonoBehaviour {
 	public void DigDig(Vector3 pos, Action callback) {
 		this.gameObject.transform.position = pos;
 
-		ELDETEC.SingletonMonoBehaviour<ELDETEC.SoundManager>.Instance.PlaySe("pickel");
+		ELDETEC.SoundManager.Instance.PlaySe("pickel");
 		this.animator.Play(hashDigDig);
 
 		// コールバックを登録する
