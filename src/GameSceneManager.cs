@@ -98,12 +98,12 @@ public class GameSceneManager : SingletonMonoBehaviour<GameSceneManager>
 		state = EState.sleep;
 		nextState = EState.sleep;
 		Clear();
-		bool flag = false;
+		bool is_resumed = false;
 		if (read_resume)
 		{
-			flag = readResumedData();
+			is_resumed = readResumedData();
 		}
-		if (!flag)
+		if (!is_resumed)
 		{
 			Create();
 		}
@@ -114,8 +114,7 @@ public class GameSceneManager : SingletonMonoBehaviour<GameSceneManager>
 		gameField.UpdateFieldState();
 		Debug.Assert(stockField.CurrStockArray != null);
 		SaveCurrentState();
-		int num = GameVariables.Instance.IncrementPlayCount();
-		PlayRecordManager.Instance.SetPlayCount(num);
+		PlayRecordManager.Instance.SetPlayCount(GameVariables.Instance.IncrementPlayCount());
 		undoCtrl.SetEnable(enable: false);
 	}
 
@@ -325,11 +324,11 @@ public class GameSceneManager : SingletonMonoBehaviour<GameSceneManager>
 		{
 			GameVariables.Instance.BestScore = CityResources.Instance.Population;
 		}
-		int num = GameVariables.Instance.CalcLevel(CityResources.Instance.Population);
-		if (GameVariables.Instance.CityLevel != 18 && GameVariables.Instance.CityLevel < num)
+		int level = GameVariables.Instance.CalcLevel(CityResources.Instance.Population);
+		if (GameVariables.Instance.CityLevel != 18 && GameVariables.Instance.CityLevel < level)
 		{
 			SoundManager.Instance.PlaySe("cityLevelUp");
-			levelUp(num);
+			levelUp(level);
 			LevelUpPromotionSceneManager.Instance.EnterScene();
 			changeState(EState.levelUp);
 		}
@@ -440,8 +439,8 @@ public class GameSceneManager : SingletonMonoBehaviour<GameSceneManager>
 		if (stateCounter == 0)
 		{
 			finishedTextEffect.SetActive(true);
-			string[] array = new string[4] { "3100", "3101", "3102", "3103" };
-			finishReasonTextEffect.GetComponent<Text>().text = TranslateManager.Instance.GetText(array[(int)finishReason]);
+			string[] finish_reason_keys = new string[4] { "3100", "3101", "3102", "3103" };
+			finishReasonTextEffect.GetComponent<Text>().text = TranslateManager.Instance.GetText(finish_reason_keys[(int)finishReason]);
 		}
 		if (!ConfettiManager.Instance.IsEmitting() && stateTimer > 3f)
 		{
@@ -504,13 +503,12 @@ public class GameSceneManager : SingletonMonoBehaviour<GameSceneManager>
 
 	private void blinkTurnText()
 	{
-		float[] array = new float[5] { 2.5f, 2.25f, 2f, 1.5f, 1f };
+		float[] blink_speeds = new float[5] { 2.5f, 2.25f, 2f, 1.5f, 1f };
 		int leftDaysForDeadline = GameVariables.Instance.GetLeftDaysForDeadline();
-		if (leftDaysForDeadline < array.Length && !GameVariables.Instance.IsIgnoreDeadline)
+		if (leftDaysForDeadline < blink_speeds.Length && !GameVariables.Instance.IsIgnoreDeadline)
 		{
-			float t = Mathf.Cos(Time.time * Mathf.PI * array[leftDaysForDeadline]);
-			Color color = Color.Lerp(Color.white, Color.red, t);
-			turnText.color = color;
+			float t = Mathf.Cos(Time.time * Mathf.PI * blink_speeds[leftDaysForDeadline]);
+			turnText.color = Color.Lerp(Color.white, Color.red, t);
 		}
 		else
 		{
@@ -586,7 +584,7 @@ public class GameSceneManager : SingletonMonoBehaviour<GameSceneManager>
 			finishReason = EFinishReason.overTurn;
 			result = true;
 		}
-		Debug.Log((object)("Finish Reason : " + finishReason));
+		Debug.Log("Finish Reason : " + finishReason);
 		return result;
 	}
 
@@ -745,7 +743,7 @@ public class GameSceneManager : SingletonMonoBehaviour<GameSceneManager>
 
 	private GameStateData calcCurrGameStateData()
 	{
-		GameStateData obj = new GameStateData
+		GameStateData data = new GameStateData
 		{
 			Turn = GameVariables.Instance.Turn,
 			IsIgnoreDeadline = GameVariables.Instance.IsIgnoreDeadline,
@@ -755,54 +753,54 @@ public class GameSceneManager : SingletonMonoBehaviour<GameSceneManager>
 		};
 		for (int i = 0; i < 3; i++)
 		{
-			obj.Resources[i] = CityResources.Instance.GetResAmount((ECityRes)i);
+			data.Resources[i] = CityResources.Instance.GetResAmount((ECityRes)i);
 		}
 		for (int j = 0; j < 2; j++)
 		{
-			obj.ItemCount[j] = itemButtons[j].UseCount;
+			data.ItemCount[j] = itemButtons[j].UseCount;
 		}
-		obj.ProceedUsed = (proceedCtrl.IsClickable() ? 0 : 1);
-		obj.UndoCount = undoCtrl.UseCount;
-		int num = 0;
+		data.ProceedUsed = (proceedCtrl.IsClickable() ? 0 : 1);
+		data.UndoCount = undoCtrl.UseCount;
+		int stock_block_index = 0;
 		for (int k = 0; k < 4; k++)
 		{
 			BlockController blockController = stockField.CurrStockArray[k];
 			Debug.Assert(blockController != null);
-			obj.StockStructureTypes[k] = blockController.TypeIndex;
+			data.StockStructureTypes[k] = blockController.TypeIndex;
 			foreach (BlockUnitController unit in blockController.Units)
 			{
-				obj.StockBlocks[num++] = new ELDETEC.Tuple<int, int>((int)unit.BlockType, unit.Level);
+				data.StockBlocks[stock_block_index++] = new ELDETEC.Tuple<int, int>((int)unit.BlockType, unit.Level);
 			}
 		}
-		obj.StockRandomTypeWorkIndex = stockField.RandomTypeWorkIndex;
-		stockField.RandomTypeWorkArray.CopyTo(obj.StockRandomTypeWorkArray, 0);
+		data.StockRandomTypeWorkIndex = stockField.RandomTypeWorkIndex;
+		stockField.RandomTypeWorkArray.CopyTo(data.StockRandomTypeWorkArray, 0);
 		for (int l = 0; l < gameField.NumSlotX; l++)
 		{
 			for (int m = 0; m < gameField.NumSlotY; m++)
 			{
 				SlotController slotController = gameField.Slots[l, m];
 				BlockUnitController fieldState = gameField.GetFieldState(l, m);
-				obj.Slots[l, m] = (slotController.gameObject.activeSelf ? 1 : 0);
+				data.Slots[l, m] = (slotController.gameObject.activeSelf ? 1 : 0);
 				if (fieldState == null)
 				{
-					obj.GameFieldBlocks[l, m] = new ELDETEC.Tuple<int, int, int>(4, 0, 0);
+					data.GameFieldBlocks[l, m] = new ELDETEC.Tuple<int, int, int>(4, 0, 0);
 				}
 				else
 				{
-					obj.GameFieldBlocks[l, m] = new ELDETEC.Tuple<int, int, int>((int)fieldState.BlockType, fieldState.Level, fieldState.Experience);
+					data.GameFieldBlocks[l, m] = new ELDETEC.Tuple<int, int, int>((int)fieldState.BlockType, fieldState.Level, fieldState.Experience);
 				}
 			}
 		}
-		obj.BlockRandomRateIndex = BlockRandomRate.RandomTypeWorkIndex;
+		data.BlockRandomRateIndex = BlockRandomRate.RandomTypeWorkIndex;
 		for (int n = 0; n < 32; n++)
 		{
 			if (n < BlockRandomRate.RandomTypeWorkArray.Length)
 			{
 				ELDETEC.Tuple<EBlockType, int> tuple = BlockRandomRate.RandomTypeWorkArray[n];
-				obj.BlockRandomRateWorkArray[n] = new ELDETEC.Tuple<int, int>((int)tuple.Item1, tuple.Item2);
+				data.BlockRandomRateWorkArray[n] = new ELDETEC.Tuple<int, int>((int)tuple.Item1, tuple.Item2);
 			}
 		}
-		return obj;
+		return data;
 	}
 
 	public bool IsExistPrevGameStateData()
@@ -815,8 +813,7 @@ public class GameSceneManager : SingletonMonoBehaviour<GameSceneManager>
 	{
 		prevGameStateData = currGameStateData;
 		currGameStateData = calcCurrGameStateData();
-		string value = currGameStateData.ConvertToString();
-		PlayerPrefs.SetString(PrefKeys.gameStateData, value);
+		PlayerPrefs.SetString(PrefKeys.gameStateData, currGameStateData.ConvertToString());
 	}
 
 	public void ReadPrevGameState()
@@ -879,7 +876,7 @@ public class GameSceneManager : SingletonMonoBehaviour<GameSceneManager>
 		}
 		undoCtrl.UseCount = gameStateData.UndoCount;
 		undoCtrl.UpdatePrice();
-		int num = 0;
+		int stock_block_index = 0;
 		stockField.Clear();
 		if (is_block_appear_effect)
 		{
@@ -894,8 +891,8 @@ public class GameSceneManager : SingletonMonoBehaviour<GameSceneManager>
 			BlockController blockController = stockField.CurrStockArray[k];
 			for (int l = 0; l < blockController.Units.Count; l++)
 			{
-				blockController.Units[l].Set((EBlockType)gameStateData.StockBlocks[num].Item1, gameStateData.StockBlocks[num].Item2);
-				num++;
+				blockController.Units[l].Set((EBlockType)gameStateData.StockBlocks[stock_block_index].Item1, gameStateData.StockBlocks[stock_block_index].Item2);
+				stock_block_index++;
 			}
 			blockController.CalcCost();
 			blockController.ApplyUnitSprite();
@@ -907,15 +904,15 @@ public class GameSceneManager : SingletonMonoBehaviour<GameSceneManager>
 		}
 		gameField.Clear();
 		gameField.Create();
-		for (int n = 0; n < gameField.NumSlotX; n++)
+		for (int x = 0; x < gameField.NumSlotX; x++)
 		{
-			for (int num2 = 0; num2 < gameField.NumSlotY; num2++)
+			for (int y = 0; y < gameField.NumSlotY; y++)
 			{
-				gameField.SetSlotActive(n, num2, gameStateData.Slots[n, num2] == 1);
-				ELDETEC.Tuple<int, int, int> tuple = gameStateData.GameFieldBlocks[n, num2];
+				gameField.SetSlotActive(x, y, gameStateData.Slots[x, y] == 1);
+				ELDETEC.Tuple<int, int, int> tuple = gameStateData.GameFieldBlocks[x, y];
 				if (tuple.Item1 != 4)
 				{
-					gameField.PutBlockOn(n, num2, (EBlockType)tuple.Item1, tuple.Item2, tuple.Item3);
+					gameField.PutBlockOn(x, y, (EBlockType)tuple.Item1, tuple.Item2, tuple.Item3);
 				}
 			}
 		}
@@ -927,10 +924,10 @@ public class GameSceneManager : SingletonMonoBehaviour<GameSceneManager>
 
 	private bool readResumedData()
 	{
-		string @string = PlayerPrefs.GetString(PrefKeys.gameStateData, "");
-		if (@string != "")
+		string saved_state = PlayerPrefs.GetString(PrefKeys.gameStateData, "");
+		if (saved_state != "")
 		{
-			readGameState(@string, is_block_appear_effect: true);
+			readGameState(saved_state, is_block_appear_effect: true);
 			changeState(EState.idle);
 			return true;
 		}
