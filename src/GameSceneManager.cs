@@ -751,7 +751,7 @@ public class GameSceneManager : SingletonMonoBehaviour<GameSceneManager>
 			IsUseEnhancedBuilding = GameVariables.Instance.IsUseEnhancedBuilding(),
 			Population = CityResources.Instance.Population
 		};
-		for (int i = 0; i < 3; i++)
+		for (int i = 0; i < (int)ECityRes.num; i++)
 		{
 			data.Resources[i] = CityResources.Instance.GetResAmount((ECityRes)i);
 		}
@@ -762,7 +762,7 @@ public class GameSceneManager : SingletonMonoBehaviour<GameSceneManager>
 		data.ProceedUsed = (proceedCtrl.IsClickable() ? 0 : 1);
 		data.UndoCount = undoCtrl.UseCount;
 		int stock_block_index = 0;
-		for (int k = 0; k < 4; k++)
+		for (int k = 0; k < StockFieldController.cNumStock; k++)
 		{
 			BlockController blockController = stockField.CurrStockArray[k];
 			Debug.Assert(blockController != null);
@@ -783,7 +783,7 @@ public class GameSceneManager : SingletonMonoBehaviour<GameSceneManager>
 				data.Slots[l, m] = (slotController.gameObject.activeSelf ? 1 : 0);
 				if (fieldState == null)
 				{
-					data.GameFieldBlocks[l, m] = new ELDETEC.Tuple<int, int, int>(4, 0, 0);
+					data.GameFieldBlocks[l, m] = new ELDETEC.Tuple<int, int, int>((int)EBlockType.plyUpResMix, 0, 0);
 				}
 				else
 				{
@@ -792,7 +792,7 @@ public class GameSceneManager : SingletonMonoBehaviour<GameSceneManager>
 			}
 		}
 		data.BlockRandomRateIndex = BlockRandomRate.RandomTypeWorkIndex;
-		for (int n = 0; n < 32; n++)
+		for (int n = 0; n < BlockRandomRate.cMaxRandomTypeWorkArraySize; n++)
 		{
 			if (n < BlockRandomRate.RandomTypeWorkArray.Length)
 			{
@@ -855,7 +855,7 @@ public class GameSceneManager : SingletonMonoBehaviour<GameSceneManager>
 		CityResources.Instance.Population = gameStateData.Population;
 		int level = GameVariables.Instance.CalcLevel(gameStateData.Population);
 		levelUp(level);
-		for (int i = 0; i < 3; i++)
+		for (int i = 0; i < (int)ECityRes.num; i++)
 		{
 			CityResources.Instance.SetResAmount((ECityRes)i, gameStateData.Resources[i]);
 		}
@@ -886,7 +886,7 @@ public class GameSceneManager : SingletonMonoBehaviour<GameSceneManager>
 		{
 			stockField.CreateForBack(gameField, gameStateData.StockStructureTypes);
 		}
-		for (int k = 0; k < 4; k++)
+		for (int k = 0; k < StockFieldController.cNumStock; k++)
 		{
 			BlockController blockController = stockField.CurrStockArray[k];
 			for (int l = 0; l < blockController.Units.Count; l++)
@@ -898,7 +898,7 @@ public class GameSceneManager : SingletonMonoBehaviour<GameSceneManager>
 			blockController.ApplyUnitSprite();
 		}
 		stockField.RandomTypeWorkIndex = gameStateData.StockRandomTypeWorkIndex;
-		for (int m = 0; m < 9; m++)
+		for (int m = 0; m < StockFieldController.cRandomTypeWorkArraySize; m++)
 		{
 			stockField.SetRandomTypeWorkArray(gameStateData.StockRandomTypeWorkArray);
 		}
@@ -910,7 +910,7 @@ public class GameSceneManager : SingletonMonoBehaviour<GameSceneManager>
 			{
 				gameField.SetSlotActive(x, y, gameStateData.Slots[x, y] == 1);
 				ELDETEC.Tuple<int, int, int> tuple = gameStateData.GameFieldBlocks[x, y];
-				if (tuple.Item1 != 4)
+				if (tuple.Item1 != (int)EBlockType.plyUpResMix)
 				{
 					gameField.PutBlockOn(x, y, (EBlockType)tuple.Item1, tuple.Item2, tuple.Item3);
 				}
