@@ -285,7 +285,7 @@ public class StockFieldController : MonoBehaviour, IDropHandler
 		var width = contentTransform.GetComponent<RectTransform>().rect.width;
 		// With a content width of 800 the unit is 200, slot 0 sits at x = -300, slots are at -300,
 		// -100, 100 and 300, all at y = -80, and the next cover becomes 130 wide.
-		stockUnitSize = ((float)width) / cNumStock;
+		stockUnitSize = width / cNumStock;
 
 		// Change next cover size
 		var size = nextCoverTransform.sizeDelta;
@@ -299,11 +299,11 @@ public class StockFieldController : MonoBehaviour, IDropHandler
 
 		for (var i = 0; i < cNumStock; i++) {
 
-			var slot_loc_x = startLocationX + stockUnitSize * (float)((i)%cNumStock);
+			var slot_loc_x = startLocationX + stockUnitSize * (i%cNumStock);
 			var slot_loc_y = startLocationY;
 			slotPoses[i] = new Vector3(slot_loc_x, slot_loc_y, 0);
 
-			var instance = Object.Instantiate(blockPrehab) as GameObject;
+			var instance = Object.Instantiate(blockPrehab);
 			var ctrl = instance.GetComponent<BlockController>();
 
 			var type_index = 0;
@@ -377,7 +377,7 @@ public class StockFieldController : MonoBehaviour, IDropHandler
 				// Each block starts at zero scale and is passed 0.5, 0.65, 0.8 and 0.95 by slot,
 				// so the blocks appear one after another.
 				ctrl.CachedTransform.localScale = Vector3.zero;
-				ctrl.LazyShrink(((float)i) * 0.15f + 0.5f);
+				ctrl.LazyShrink(i * 0.15f + 0.5f);
 			}
 		}
 	}
@@ -417,7 +417,7 @@ public class StockFieldController : MonoBehaviour, IDropHandler
 	[ContextMenu("AddOneBlock")]
 	public void AddOneBlock()
 	{
-		var instance = Object.Instantiate(blockPrehab) as GameObject;
+		var instance = Object.Instantiate(blockPrehab);
 		var ctrl = instance.GetComponent<BlockController>();
 
 		var type_index = getRandomTypeIndex();
