@@ -53,22 +53,22 @@ public class TagProcessor : Singleton<TagProcessor>, ITagProcessor {
             var arr = GameVariables.Instance.CityLevelUpTable;
             // The target just reached is the table entry before the current level, so this needs
             // CityLevel of at least 1; at level 3 it reads entry 2.
-            var num = arr [currCityLevel - 1];
-            text = text.Replace ("#{achieved_target}", num.ToString ());
+            var achievedTarget = arr [currCityLevel - 1];
+            text = text.Replace ("#{achieved_target}", achievedTarget.ToString ());
         }
 
         if (text.Contains ("#{deadline}")) {
             var arr = GameVariables.Instance.DeadLineTable;
             // Deadline and next target both use the entry at the current level, for example entry
             // 3 at level 3.
-            var num = arr [currCityLevel];
-            text = text.Replace ("#{deadline}", num.ToString ());
+            var deadline = arr [currCityLevel];
+            text = text.Replace ("#{deadline}", deadline.ToString ());
         }
 
         if (text.Contains ("#{next_target}")) {
             var arr = GameVariables.Instance.CityLevelUpTable;
-            var num = arr [currCityLevel];
-            text = text.Replace ("#{next_target}", num.ToString ());
+            var nextTarget = arr [currCityLevel];
+            text = text.Replace ("#{next_target}", nextTarget.ToString ());
         }
 
         if (text.Contains ("#{use_diamond}")) {
