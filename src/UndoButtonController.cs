@@ -62,7 +62,7 @@ public class UndoButtonController : MonoBehaviour {
 
     private void updatePrice () {
         // Doubles per use: 40, 80, 160, 320 for use counts 0 to 3.
-        price = (int)(40f * Mathf.Pow (2, useCount));
+        price = (int)((float)40 * Mathf.Pow (2, useCount));
         priceText.text = price.ToString ();
     }
 
