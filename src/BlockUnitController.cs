@@ -617,7 +617,7 @@ public class BlockUnitController:
 	*/
 	public bool IsMaxLevel()
 	{
-		return level == 9;
+		return level == GameVariables.cMaxBuildingLevel;
 	}
 
 	/*! @fn int GetLinkCount()
@@ -996,7 +996,7 @@ public class BlockUnitController:
 			return false;
 		}
 
-		return a.level != 9 && a.blockType == b.blockType && a.level == b.level;
+		return a.level != GameVariables.cMaxBuildingLevel && a.blockType == b.blockType && a.level == b.level;
 	}
 
 	public bool IsCraneMode()

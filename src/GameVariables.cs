@@ -66,8 +66,8 @@ public class GameVariables : SingletonMonoBehaviour<GameVariables> {
 	//--------------------------------------------------
 	// テーブル
 	//--------------------------------------------------
-	protected const int cMaxBuildingLevel	= 9;
-	protected const int cMaxCityLevel		= 18;
+	public const int cMaxBuildingLevel	= 9;
+	public const int cMaxCityLevel		= 18;
 
 	//! 建物レベルごとの累計経験値 (1ユニット1から、同じレベル2つで次のレベル)
 	protected static readonly int[] levelExperienceTable = new int[] {
