@@ -325,7 +325,7 @@ public class GameSceneManager : SingletonMonoBehaviour<GameSceneManager>
 			GameVariables.Instance.BestScore = CityResources.Instance.Population;
 		}
 		int level = GameVariables.Instance.CalcLevel(CityResources.Instance.Population);
-		if (GameVariables.Instance.CityLevel != 18 && GameVariables.Instance.CityLevel < level)
+		if (GameVariables.Instance.CityLevel != GameVariables.cMaxCityLevel && GameVariables.Instance.CityLevel < level)
 		{
 			SoundManager.Instance.PlaySe("cityLevelUp");
 			levelUp(level);
@@ -693,7 +693,6 @@ public class GameSceneManager : SingletonMonoBehaviour<GameSceneManager>
 
 	public void AddItemRewards()
 	{
-		_ = GameVariables.Instance.CityLevel;
 	}
 
 	public void Clear()
@@ -835,11 +834,10 @@ public class GameSceneManager : SingletonMonoBehaviour<GameSceneManager>
 		readGameState(gameStateData, is_block_appear_effect);
 	}
 
-	private void readGameState(GameStateData data, bool is_block_appear_effect)
+	private void readGameState(GameStateData gameStateData, bool is_block_appear_effect)
 	{
 		prevGameStateData = null;
 		currGameStateData = null;
-		GameStateData gameStateData = data;
 		GameVariables.Instance.SetTurn(gameStateData.Turn);
 		GameVariables.Instance.IsIgnoreDeadline = gameStateData.IsIgnoreDeadline;
 		GameVariables.Instance.IsIgnore100000people = gameStateData.IsIgnore100000people;
