@@ -8,7 +8,7 @@ using ELDETEC;
 using UnityEngine;
 
 public class TagProcessor : Singleton<TagProcessor>, ITagProcessor {
-    static private readonly int blockColorNameKey = 1100;
+    static private readonly int blockTypeNameKey = 1100;
 
     protected EBlockType productType;
     protected int productLevel;
@@ -24,7 +24,7 @@ public class TagProcessor : Singleton<TagProcessor>, ITagProcessor {
             var blockType = (int)productType;
             // Block type names are stored under consecutive text keys from 1100, so an enum value
             // of 2 looks up key 1102.
-            int key = blockColorNameKey + blockType;
+            int key = blockTypeNameKey + blockType;
             text = text.Replace ("#{product_type}", TranslateManager.Instance.GetText (key.ToString ()));
         }
 
